@@ -1,0 +1,521 @@
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;using System;
+using Microsoft.Phone.Tasks;
+
+using System.Windows.Input;
+using System.Globalization;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Text;
+
+namespace DogManager.Pets
+{
+    public partial class PetAge : PhoneApplicationPage
+    {
+        /// <summary>
+        /// Chooses between a light and a dark image path from the current phone theme, and caches
+        /// the bitmap and brush built from that choice.
+        /// </summary>
+        public class LightDarkImageSource
+        {
+            public string LightImage { get; set; }
+            public string DarkImage { get; set; }
+
+            /// <summary>
+            /// Any background other than opaque black, including a light theme, gives LightImage. A
+            /// missing PhoneBackgroundColor resource falls back to DarkImage.
+            /// </summary>
+            public string CurrentImage
+            {
+                get
+                {
+                    if (Application.Current == null)
+                    {
+                        throw new InvalidOperationException();
+                    }
+
+                    if (Application.Current.Resources == null)
+                    {
+                        throw new InvalidOperationException();
+                    }
+
+                    if (!Application.Current.Resources.Contains("PhoneBackgroundColor"))
+                    {
+                        return DarkImage;
+                    }
+
+                    if ((Color)Application.Current.Resources["PhoneBackgroundColor"] == Color.FromArgb(255, 0, 0, 0))
+                    {
+                        return DarkImage;
+                    }
+
+                    return LightImage;
+                }
+            }
+
+            private BitmapImage bitmapImage;
+            /// <summary>
+            /// Built once from CurrentImage on first read, so a theme change after that does not
+            /// swap the image.
+            /// </summary>
+            public ImageSource BitmapImage
+            {
+                get
+                {
+                    if (bitmapImage == null)
+                    {
+                        bitmapImage = new BitmapImage(new Uri(CurrentImage, UriKind.Relative));
+                    }
+                    return bitmapImage;
+                }
+            }
+
+            private ImageBrush imageBrush;
+            public ImageBrush ImageBrush
+            {
+                get
+                {
+                    if (imageBrush == null)
+                    {
+                        imageBrush = new ImageBrush
+                        {
+                            ImageSource = BitmapImage
+                        };
+                    }
+
+                    return imageBrush;
+                }
+            }
+        }
+        // Constructor
+        public PetAge()
+        {
+            InitializeComponent();
+
+            
+        }
+
+        /// <summary>
+        /// Sets the page background on every navigation to this page, so the image follows the
+        /// theme that is active at that moment.
+        /// </summary>
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+           
+                string sImageURI = this.PanoramaBackgroundImage;
+
+                System.Windows.Controls.Image testImage = new System.Windows.Controls.Image();
+                BitmapImage myBitMapImage = new BitmapImage();
+                myBitMapImage.UriSource = new Uri(sImageURI, UriKind.RelativeOrAbsolute);
+                testImage.Stretch = System.Windows.Media.Stretch.UniformToFill;
+                testImage.Source = myBitMapImage;
+                this.mybackground.ImageSource = myBitMapImage;
+            
+        }
+        /// <summary>
+        /// True only when the PhoneLightThemeVisibility resource is Visible.
+        /// </summary>
+        public bool LightThemeEnabled
+        {
+            get
+            {
+                Visibility visibility =
+             (Visibility)Application.Current.Resources["PhoneLightThemeVisibility"];
+                if (visibility == Visibility.Visible)
+                    return true;
+
+                else
+                    return false;
+            }
+        }
+        private string sArrowColor;
+        /// <summary>
+        /// Picks back11 for the light theme and back8 for the dark theme. It also stores the arrow
+        /// file name for that theme.
+        /// </summary>
+        public string PanoramaBackgroundImage
+        {
+            get
+            {
+                bool bLight = this.LightThemeEnabled;
+                string sImage;
+                if (bLight == true)
+                    sImage = "/DogManager;component/Images/back11.png";
+                else
+                    sImage = "/DogManager;component/Images/back8.png";
+
+                if (bLight == true)
+                    sArrowColor = "arrow_right_light_noborder.png";
+                else
+                    sArrowColor = "arrow_right_dark_noborder.png";
+
+                return sImage;
+            }
+        }
+
+        /// <summary>
+        /// Shared by both dog boxes. It strips non-digits, rejects oversized values, then shows the
+        /// human age.
+        /// </summary>
+        private void textBoxDog_TextChanged(object sender, TextChangedEventArgs e)
+        {
+
+            StringBuilder value = new StringBuilder();
+            StringBuilder value2 = new StringBuilder();
+            bool isValid = false;
+            bool isValid2 = false;
+            Double dDogAge=0;
+            Double dDogTemp=0;
+            Double dDogMonths=0;
+            Double dDogYears=0;
+            Double dDogAgeInMonths=0;
+            Double dDogAgeInYears=0;
+            Double dDogAgeInRoundMonths = 0;
+            // Keeps only the characters 0 to 9, so decimal points and signs are dropped and
+            // leading zeros stay.
+            foreach (char c in tbYears.Text)
+            {
+                if ("0123456789".Contains(c.ToString()))
+                {
+                    value.Append(c);
+                }
+                else {
+                    isValid = true;      
+                }
+            }
+            // Writing Text back raises TextChanged again, so this handler runs a second time on
+            // the cleaned text. The caret is moved to the end so typing continues after the last
+            // digit.
+            if(isValid)
+            {
+                this.tbYears.Text = value.ToString();
+                this.tbYears.SelectionStart = value.Length;
+            }
+            try
+            {
+                if (Convert.ToDouble(tbYears.Text) > 90)
+                {
+                    string strMessage2;
+                    strMessage2 = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 90 for years";
+                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+
+                    tbYears.Text = "";
+                    tbMonths.Text = "";
+                }
+            }
+            catch { }
+           
+            foreach (char c in tbMonths.Text)
+            {
+                if ("0123456789".Contains(c.ToString()))
+                {
+                    value2.Append(c);
+                    
+                }
+                else {
+                    isValid2 = true;      
+                }
+
+                
+            }
+            if (isValid2)
+            {
+                this.tbMonths.Text = value2.ToString();
+                this.tbMonths.SelectionStart = value2.Length;
+            }
+           
+            // Months are checked on their own, so a value of 1200 or less is accepted here even
+            // when it spans many years.
+            try
+            {               
+                if (Convert.ToDouble(tbMonths.Text) > 1200)
+                {
+                    string strMessage2;
+                    strMessage2 = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 1200 for months";
+                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+
+                    tbYears.Text = "";
+                    tbMonths.Text = "";
+                }
+            }
+            catch { }
+
+            // Either box alone is enough. The empty box stays 0 because its failed parse is
+            // swallowed.
+            if (tbYears.Text != "" || tbMonths.Text != "")
+            {
+                try
+                {
+                    dDogYears = Convert.ToDouble(tbYears.Text);
+                }
+                catch
+                { }
+                try
+                {
+                     dDogMonths = Convert.ToDouble(tbMonths.Text);
+                }
+                catch
+                { }
+
+                if (dDogMonths > 0)
+                {
+                    dDogTemp = (dDogMonths / 12);
+                }
+
+                // Months are folded in as a fraction of a year. For example, 1 year and 6 months
+                // gives 1.5.
+                dDogAge = dDogYears + dDogTemp;
+
+                // Up to 2 years each dog year counts as 10.5 human years, and after that it is 4
+                // per year plus 13. Both branches give 21 at age 2, so the curve has no jump. For
+                // example, 3 years gives 25. The InMonths name holds human years.
+                if (dDogAge <= 2)
+                {
+                    dDogAgeInMonths = (10.5 * dDogAge);
+                }
+                else
+                {
+                    dDogAgeInMonths = (4 * dDogAge) + 13;
+                }
+
+              
+                // Under one human year the result is shown in months. For example, 1 month gives
+                // 0.875 × 12 = 10.5, and Math.Round rounds to even, giving "10 months".
+                if (dDogAgeInMonths < 1)
+                {
+
+                    dDogAgeInRoundMonths = dDogAgeInMonths * 12;
+                    dDogAgeInRoundMonths = Math.Round(dDogAgeInRoundMonths, 0);
+                    DogAge.Text = dDogAgeInRoundMonths.ToString() + " months";                     
+                    textBlock4.Visibility = Visibility.Visible;
+                    return;
+
+                }
+                else if (Math.Round(dDogAgeInMonths, 0) != Math.Round(dDogAgeInMonths, 2))
+                {
+                    //try to split on "."
+                    string strTemp;
+                    // Invariant culture guarantees "." as the separator that IndexOf looks for.
+                    // For example, 15.75 is split into 15 years and .75 × 12 = 9 months.
+                    strTemp = dDogAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
+                    string stemp2 = dDogAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    stemp2 = stemp2.Substring(stemp2.IndexOf("."));
+                    Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
+                    ddd = ddd * 12;
+
+                    dDogAgeInRoundMonths = Math.Round(ddd, 0);
+                    DogAge.Text = strTemp + " years, " + dDogAgeInRoundMonths.ToString() + " months";
+                    textBlock4.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    // Reached when the value is whole to two decimals, so the text reads as plain
+                    // years, for example "21 years".
+                    dDogAgeInYears = Math.Round(dDogAgeInMonths, 2);
+                    DogAge.Text = dDogAgeInYears.ToString() + " years"; ;
+                    textBlock4.Visibility = Visibility.Visible;
+                }
+                
+            }
+            else
+            {
+                // With both boxes empty, the result and its label are hidden.
+                DogAge.Text = "";
+                textBlock4.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>
+        /// The cat version of the dog handler, with the same filtering, limits and output rules.
+        /// </summary>
+        private void textBoxCat_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            StringBuilder value = new StringBuilder();
+            StringBuilder value2 = new StringBuilder();
+            bool isValid = false;
+            bool isValid2 = false;
+            Double dCatAge=0;
+            Double dCatTemp = 0;
+            Double dCatMonths = 0;
+            Double dCatYears = 0;
+            Double dCatAgeInMonths = 0;
+            Double dCatAgeInYears = 0;
+            Double dCatAgeInRoundMonths = 0;
+            foreach (char c in tbYearsC.Text)
+            {
+                if ("0123456789".Contains(c.ToString()))
+                {
+                    value.Append(c);
+                }
+                else {
+                    isValid = true;      
+                }
+
+               
+            }
+            if (isValid)
+            {
+                this.tbYearsC.Text = value.ToString();
+                this.tbYearsC.SelectionStart = value.Length;
+            }
+            
+            try
+            {
+                if (Convert.ToDouble(tbYearsC.Text) > 90)
+                {
+                    string strMessage2;
+                    strMessage2 = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 90 for years";
+                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+
+                    tbYearsC.Text = "";
+                    tbMonthsC.Text = "";
+                }
+            }
+            catch { }
+           
+           foreach (char c in tbMonthsC.Text)
+            {
+                if ("0123456789".Contains(c.ToString()))
+                {
+                    value2.Append(c);
+                            
+                }
+                
+                else {
+                    isValid2 = true;      
+                }
+                
+
+            }
+           if (isValid2)
+           {
+               this.tbMonthsC.Text = value2.ToString();
+               this.tbMonthsC.SelectionStart = value2.Length;
+           }
+
+           try
+           {
+               if (Convert.ToDouble(tbMonthsC.Text) > 1200)
+               {
+                   string strMessage2;
+                   strMessage2 = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 1200 for months";
+                   MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+
+                   tbYearsC.Text = "";
+                   tbMonthsC.Text = "";
+               }
+           }
+           catch { }
+
+            if (tbYearsC.Text != "" || tbMonthsC.Text != "")
+            {
+                try
+                {
+                    dCatYears = Convert.ToDouble(tbYearsC.Text);
+                }
+                catch
+                { }
+                try
+                {
+                    dCatMonths = Convert.ToDouble(tbMonthsC.Text);
+                }
+                catch
+                { }
+                if (dCatMonths > 0)
+                {
+                    dCatTemp = (dCatMonths / 12);
+                }
+
+                dCatAge = dCatYears + dCatTemp;
+                // The first cat year counts as 15, the second as 10, and each later year as 4. The
+                // pieces meet at 15 for age 1 and at 25 for age 2. For example, 3 years gives 29.
+                if (dCatAge <= 1)
+                {
+                    dCatAgeInMonths = (15 * dCatAge);
+                }
+                else if (dCatAge > 1 && dCatAge <= 2)
+                {
+                    dCatAgeInMonths = (10 * dCatAge) + 5;
+                }
+                else
+                {
+                    dCatAgeInMonths = (4 * dCatAge) + 17;
+                }
+                if (dCatAgeInMonths < 1) 
+                {
+
+                    dCatAgeInRoundMonths = dCatAgeInMonths * 12;
+                    dCatAgeInRoundMonths = Math.Round(dCatAgeInRoundMonths, 0);
+                    CatAge.Text = dCatAgeInRoundMonths.ToString() + " months";
+                    textBlock41.Visibility = Visibility.Visible;
+                }
+                else if (Math.Round(dCatAgeInMonths, 0) != Math.Round(dCatAgeInMonths, 2))
+                {
+                    //try to split on "."
+                    string strTemp;
+                    strTemp = dCatAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
+                    string stemp2 = dCatAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    stemp2 = stemp2.Substring(stemp2.IndexOf("."));
+                    Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
+                    ddd = ddd * 12;
+
+                    dCatAgeInRoundMonths = Math.Round(ddd, 0);
+                    CatAge.Text = strTemp + " years, " + dCatAgeInRoundMonths.ToString() + " months";
+                    textBlock41.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    dCatAgeInYears = Math.Round(dCatAgeInMonths, 2);
+                    CatAge.Text = dCatAgeInYears.ToString() + " years"; ;
+
+                    textBlock41.Visibility = Visibility.Visible;
+                }
+
+                
+                 
+            }
+            else
+            {
+                CatAge.Text = "";
+                textBlock41.Visibility = Visibility.Collapsed;
+            }
+
+            // Runs only when all four boxes hold exactly these strings. Leading zeros are possible
+            // because the digit filter keeps them. The boxes are cleared before navigating so the
+            // combination is not left on screen.
+            if (tbYears.Text == "019" && tbMonths.Text == "077" && tbYearsC.Text == "053" && tbMonthsC.Text == "058")
+            {
+                //clear values
+                tbYears.Text = "";
+                tbMonths.Text = "";
+                tbYearsC.Text = "";
+                tbMonthsC.Text = "";
+                //call developer page
+                this.NavigationService.Navigate(new Uri("/Developer", UriKind.RelativeOrAbsolute));
+            }
+            
+        }
+
+        /// <summary>
+        /// Reads the key but takes no action.
+        /// </summary>
+        private void TextBox_KeyDown(object sender, KeyEventArgs e)
+        {
+            var key = e.Key;
+        }
+
+
+
+        private void ClickGoBack(object sender, EventArgs e)
+        {
+            this.NavigationService.GoBack();
+        }
+    }
+}
