@@ -382,9 +382,8 @@ namespace DogManager
 
                 PopulatePage();
 
-                // petCount counts the pets visited up to the match minus the removed one, so it
-                // reaches zero only when the deleted pet was the first entry in the list.
-                if (petCount == 0)
+                // Edit and delete go off only when no pet is left in the list.
+                if (listBoxPetList.Items.Count == 0)
                 {
                     ApplicationBarIconButton editButton = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
                     ApplicationBarIconButton deleteButton = ApplicationBar.Buttons[2] as ApplicationBarIconButton;
