@@ -1102,9 +1102,9 @@ namespace DogManager.Pets
             ApplicationBarIconButton appBarButtonAdd = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
             ApplicationBarIconButton appBarButtonEdit = ApplicationBar.Buttons[2] as ApplicationBarIconButton;
             ApplicationBarIconButton appBarButtonDelete = ApplicationBar.Buttons[3] as ApplicationBarIconButton;
-            // The index is fixed at 2, so only the default branch runs: Add on, Edit and Delete
-            // off, whatever pane is showing.
-            int iPanoramaIndex = 2;
+            // On the profile Add is off and Edit and Delete on; on a list pane Add is on and Edit
+            // and Delete wait for a selection.
+            int iPanoramaIndex = PetPanorama.SelectedIndex;
 
             #region PanoramaScreen
             switch (iPanoramaIndex)
@@ -1377,7 +1377,7 @@ namespace DogManager.Pets
         }
 
         /// <summary>
-        /// Asks for confirmation, then removes this pet's entry from pet_list.xml, deletes the
+        /// Asks for confirmation, then removes its Start tile and this pet's entry from pet_list.xml, deletes the
         /// pet's XML file and goes back. Cancel leaves both files untouched.
         /// </summary>
         private void DeletePet()
@@ -1387,6 +1387,13 @@ namespace DogManager.Pets
             MessageBoxResult messageBoxResult = MessageBox.Show(sToBeDeleted, "Deleting", MessageBoxButton.OKCancel);
             if (messageBoxResult == MessageBoxResult.OK)
             {
+                //remove the pinned tile of this pet
+                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(sXMLFileName));
+                if (tile != null)
+                {
+                    tile.Delete();
+                }
+
                 IsolatedStorageFile FilteredPetsIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
                 XDocument XDocPets = null;
                 XDocument XDocFilteredPetsList = null;

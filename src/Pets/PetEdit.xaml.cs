@@ -216,12 +216,13 @@ namespace DogManager.Pets
                         switchSpaded.IsChecked = true;
                         dpPetSpaded.Visibility = Visibility.Visible;
                     }
-                    // The spayed date is parsed before the birthday. If it fails to parse, the
-                    // FormatException skips the birthday as well, and the rest of the form is
-                    // already filled in.
+                    // The spayed date is parsed before the birthday and the vaccination date. If
+                    // it fails to parse, the FormatException skips those as well, and the rest of
+                    // the form is already filled in.
                     dpPetSpaded.Value = DateTime.Parse(i14);
                     DateTime date = DateTime.Parse(i7);
                     dpPetBirthDay.Value = date;
+                    dpPetVaccinated.Value = DateTime.Parse(i12);
 
 
 

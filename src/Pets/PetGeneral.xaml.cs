@@ -29,7 +29,7 @@ namespace DogManager.Pets
         public string LengthV;
         public string LastGroomV;
         public string LastGroomDateV;
-        public int TotalCostV;
+        public double TotalCostV;
 
         private string sArrowColor;
 
@@ -215,7 +215,7 @@ namespace DogManager.Pets
             public string GroomCost
             {
                 // The cost is stored as plain digits. The "$" is added only for display, and
-                // PopulatePage converts the raw value with Convert.ToInt32.
+                // PopulatePage converts the raw value with Convert.ToDouble.
                 get { return "cost: $" + _groomCost; }
                 set { _groomCost = value; }
             }
@@ -398,14 +398,14 @@ namespace DogManager.Pets
 
             // Every groom element overwrites LastGroomV and LastGroomDateV, so the last groom in
             // document order is shown, whatever its date. TotalCostV adds each groom_cost as a
-            // whole number. For example, costs "30" and "45" give 75. Every groom element needs
+            // number. For example, costs "30" and "12.50" give 42.5. Every groom element needs
             // groom_date and groom_cost children, and the date needs a space in it.
             foreach (XElement query in xmlDoc.Descendants("groom"))
             {
                 LastGroomV = query.Element("groom_date").Value.ToString();
                 LastGroomV = LastGroomV.Substring(0, LastGroomV.IndexOf(" "));
                 LastGroomDateV = query.Element("groom_cost").Value.ToString();
-                TotalCostV = Convert.ToInt32(query.Element("groom_cost").Value.ToString())+TotalCostV;
+                TotalCostV = Convert.ToDouble(query.Element("groom_cost").Value.ToString())+TotalCostV;
             }
 
             IEnumerable<GroomClass> groomListData = xmlDoc.Descendants("groom").Select(query => new GroomClass
@@ -489,9 +489,9 @@ namespace DogManager.Pets
  
             try
             {
-                // A type of "other" shows only the name. For example, name "Rex" and type "dog"
-                // give "Rex the dog".
-                if (PetTypeV == "other")
+                // A type of "Other" shows only the name. For example, name "Rex" and type "Dog"
+                // give "Rex the Dog".
+                if (PetTypeV == "Other")
                 {
                     TitleName.Text = PetNameV;
                 }
@@ -648,13 +648,13 @@ namespace DogManager.Pets
                     NavigationService.Navigate(new Uri("/EditVaccine?filename=" + sXMLFileName + "&guid=" + sSelectionGuid, UriKind.Relative));
                     break;
                 case 2:
-                    NavigationService.Navigate(new Uri("/AddGrowth", UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/EditGrowth?filename=" + sXMLFileName + "&guid=" + sSelectionGuid, UriKind.Relative));
                     break;
                 case 3:
-                    NavigationService.Navigate(new Uri("/AddExercise", UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/EditExercise?filename=" + sXMLFileName + "&guid=" + sSelectionGuid, UriKind.Relative));
                     break;
                 case 4:
-                    NavigationService.Navigate(new Uri("/AddGrooming", UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/EditGrooming?filename=" + sXMLFileName + "&guid=" + sSelectionGuid, UriKind.Relative));
                     break;
             }           
         }

@@ -51,8 +51,11 @@ namespace WindowsPhone
         public string Start(string uri = "/MainPage.xaml")
         {
             said.Clear();
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
-            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            var region = new CultureInfo("en-US");
+            region.DateTimeFormat.LongTimePattern = "h:mm:ss tt";
+            region.DateTimeFormat.ShortTimePattern = "h:mm tt";
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = region;
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = region;
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             PhoneHost.Reset();
             PhoneHost.Run(() =>

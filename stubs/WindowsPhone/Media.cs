@@ -56,6 +56,7 @@ namespace System.Windows.Media
         public static Color Green { get { return Color.FromArgb(0xFF, 0, 0x80, 0); } }
         public static Color Blue { get { return Color.FromArgb(0xFF, 0, 0, 0xFF); } }
         public static Color Gray { get { return Color.FromArgb(0xFF, 0x80, 0x80, 0x80); } }
+        public static Color Magenta { get { return Color.FromArgb(0xFF, 0xFF, 0, 0xFF); } }
         public static Color Transparent { get { return Color.FromArgb(0, 0xFF, 0xFF, 0xFF); } }
 
         internal static Color Parse(string text)

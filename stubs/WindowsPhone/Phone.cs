@@ -379,3 +379,14 @@ namespace Microsoft.Phone.Tasks
         }
     }
 }
+
+namespace Microsoft.Phone.Net.NetworkInformation
+{
+    public static class DeviceNetworkInformation
+    {
+        public static bool IsNetworkAvailable
+        {
+            get { return true; }
+        }
+    }
+}

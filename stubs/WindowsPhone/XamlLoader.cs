@@ -307,7 +307,16 @@ namespace WindowsPhone
                 if (parts.Length == 2 && parts[0] == "Binding" && data != null)
                 {
                     PropertyInfo source = data.GetType().GetProperty(parts[1]);
-                    object bound = source == null ? null : source.GetValue(data);
+                    object bound;
+                    try
+                    {
+                        bound = source == null ? null : source.GetValue(data);
+                    }
+                    catch (TargetInvocationException)
+                    {
+                        // As in Silverlight, a getter that throws leaves the target unset.
+                        return false;
+                    }
                     if (bound == null || type.IsInstanceOfType(bound))
                     {
                         value = bound;

@@ -72,6 +72,24 @@ namespace DogManager.Tests
             Save("pet_list.xml", new XDocument(list));
         }
 
+        // Adds an entry to one of a pet's groups: field names and values alternate.
+        protected static void Record(string file, string group, string entry, params string[] fields)
+        {
+            XDocument doc = Load(file);
+            var element = new XElement(entry);
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                element.Add(new XElement(fields[i], fields[i + 1]));
+            }
+            doc.Root.Element(group).Add(element);
+            Save(file, doc);
+        }
+
+        protected static string Info(string file, string field)
+        {
+            return Load(file).Root.Element("info").Element(field).Value;
+        }
+
         protected static string[] Listed()
         {
             return Load("pet_list.xml").Root.Elements("pet").Select(p => p.Value).ToArray();
