@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using DogManager.Resources;
 using System.IO.IsolatedStorage;
 using System.Xml.Linq;
 using System.Windows.Media;

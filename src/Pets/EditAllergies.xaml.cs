@@ -147,7 +147,7 @@ namespace DogManager.Pets
             if (settings.var1 == "T")
             {
                 tboxName.Text = settings.var2;
-                // The picker items are the strings Mild, Moderate and Severe. A stored value
+                // The picker items are the reactions AddAllergies stores. A stored value
                 // matches an item only if its text is the same.
                 listPickerReaction.SelectedItem = settings.var3;
                 textBoxNotes.Text = settings.var4;

@@ -14,7 +14,6 @@ using System.Windows.Navigation;
 using System.ComponentModel;
 using Microsoft.Phone.Shell;
 using DogManager.Classes;
-using DogManager.Resources;
 
 
 namespace DogManager.Pets

@@ -192,8 +192,10 @@ namespace DogManager.Tests
             Record(Rex, "groomings", "groom", "groom_date", "6/1/2012 12:00:00 AM", "groom_style", "Long", "groom_cost", "30",
                 "groom_location", "", "groom_notes", "", "groom_guid", "g2");
             Record(Rex, "grows", "growth", "grow_date", "5/1/2012 12:00:00 AM", "grow_weight", "12", "grow_weightU", "kg",
-                "grow_height", "", "grow_width", "", "grow_length", "", "grow_guid", "w1");
-            Record(Rex, "exercises", "exercise", "exercise_date", "5/1/2012 12:00:00 AM", "exercise_guid", "e1");
+                "grow_height", "", "grow_heightU", "in", "grow_length", "", "grow_lengthU", "in", "grow_width", "", "grow_widthU", "in",
+                "grow_notes", "", "grow_guid", "w1");
+            Record(Rex, "exercises", "exercise", "exercise_date", "5/1/2012 12:00:00 AM", "exercise_duration", "30", "exercise_durationU", "minutes",
+                "exercise_distance", "", "exercise_distanceU", "miles", "exercise_type", "", "exercise_notes", "", "exercise_guid", "e1");
             Phone.Start();
             Phone.Touch("tap listBoxPetList 0");
 
