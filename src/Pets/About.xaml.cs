@@ -388,8 +388,8 @@ namespace DogManager.Pets
             XElement root2 = xdoc.Root;
             string sName = null;
             int i=0;
-            // Pet file names are the text of each pet element under a pets element of the root.
-            foreach (var todo in from todos in xdoc.Root.Elements("pets")
+            // Pet file names are the text of each pet element under the root pets element.
+            foreach (var todo in from todos in xdoc.Elements("pets")
                                 from todo in todos.Descendants("pet")
                                 select todo)
             {
@@ -761,7 +761,7 @@ namespace DogManager.Pets
             // derived the guid. First() throws when pet_guid is missing, and OnDownloadCompleted's
             // parse catch absorbs that.
             string filetosearch = xdoc1.Descendants("pet").Descendants("info").Descendants("pet_guid").First().Value.ToString()+".xml"; 
-            foreach (var todo in from todos in xdoc.Root.Elements("pets")
+            foreach (var todo in from todos in xdoc.Elements("pets")
                                  from todo in todos.Descendants("pet")
                                  select todo)
             {                

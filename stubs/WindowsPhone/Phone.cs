@@ -372,10 +372,11 @@ namespace Microsoft.Phone.Tasks
     public class WebBrowserTask
     {
         public Uri Uri { get; set; }
+        public string URL { get; set; }
 
         public void Show()
         {
-            PhoneHost.Launch("browser " + Uri);
+            PhoneHost.Launch("browser " + (Uri != null ? Uri.ToString() : URL));
         }
     }
 }
@@ -387,6 +388,17 @@ namespace Microsoft.Phone.Net.NetworkInformation
         public static bool IsNetworkAvailable
         {
             get { return true; }
+        }
+    }
+}
+
+namespace Microsoft.Phone.Info
+{
+    public static class DeviceExtendedProperties
+    {
+        public static object GetValue(string propertyName)
+        {
+            return null;
         }
     }
 }
