@@ -29,8 +29,6 @@ namespace System.Windows.Controls
         }
 
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
-        public double FontSize { get; set; }
 
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
@@ -74,15 +72,10 @@ namespace System.Windows.Controls
     public class Border : FrameworkElement
     {
         public UIElement Child { get; set; }
-        public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
     }
 
     public class ScrollViewer : ContentControl
     {
-        public void ScrollToVerticalOffset(double offset)
-        {
-        }
     }
 
     public class TextBlock : FrameworkElement
@@ -96,8 +89,6 @@ namespace System.Windows.Controls
         }
 
         public Brush Foreground { get; set; }
-        public TextWrapping TextWrapping { get; set; }
-        public double FontSize { get; set; }
     }
 
     public class TextChangedEventArgs : RoutedEventArgs
@@ -136,18 +127,7 @@ namespace System.Windows.Controls
             set { selectionStart = Math.Max(0, Math.Min(value, text.Length)); }
         }
 
-        public int SelectionLength { get; set; }
-        public int MaxLength { get; set; }
-        public bool AcceptsReturn { get; set; }
-        public TextWrapping TextWrapping { get; set; }
-
         public event TextChangedEventHandler TextChanged;
-
-        public void Select(int start, int length)
-        {
-            SelectionStart = start;
-            SelectionLength = length;
-        }
     }
 
     public class Button : ButtonBase
@@ -156,8 +136,6 @@ namespace System.Windows.Controls
 
     public class HyperlinkButton : ButtonBase
     {
-        public Uri NavigateUri { get; set; }
-        public string TargetName { get; set; }
     }
 
     public class Image : FrameworkElement
@@ -169,7 +147,6 @@ namespace System.Windows.Controls
     public class ProgressBar : Control
     {
         public bool IsIndeterminate { get; set; }
-        public double Value { get; set; }
     }
 
     // Keeps its XAML; items controls build one row per item from it.
@@ -261,7 +238,7 @@ namespace System.Windows.Controls
                         }
                         else
                         {
-                            rows.Add(new TextBlock { Text = item == null ? "" : item.ToString(), DataContext = item });
+                            rows.Add(new TextBlock { Text = item == null ? "" : item.ToString() });
                         }
                     }
                 }

@@ -37,47 +37,10 @@ namespace System.IO.IsolatedStorage
             set { values[key] = value; }
         }
 
-        public int Count
-        {
-            get { return values.Count; }
-        }
-
-        public ICollection<string> Keys
-        {
-            get { return values.Keys; }
-        }
-
         // Throws ArgumentException for an existing key.
         public void Add(string key, object value)
         {
             values.Add(key, value);
-        }
-
-        public bool Contains(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public bool Remove(string key)
-        {
-            return values.Remove(key);
-        }
-
-        public void Clear()
-        {
-            values.Clear();
-        }
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            object stored;
-            if (values.TryGetValue(key, out stored) && stored is T)
-            {
-                value = (T)stored;
-                return true;
-            }
-            value = default(T);
-            return false;
         }
 
         public void Save()

@@ -25,12 +25,9 @@ namespace Microsoft.Live
 
     public class LiveConnectException : Exception
     {
-        public LiveConnectException(string errorCode, string message) : base(message)
+        public LiveConnectException(string message) : base(message)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; private set; }
     }
 
     public class LiveOperationCompletedEventArgs : EventArgs
@@ -138,8 +135,7 @@ namespace Microsoft.Live
                 string folder = Path.Combine(Folder(path.Trim('/')), name);
                 if (Directory.Exists(folder) || File.Exists(folder))
                 {
-                    throw new LiveConnectException("resource_already_exists",
-                        "The resource could not be created. The resource '" + name + "' already exists.");
+                    throw new LiveConnectException("The resource could not be created. The resource '" + name + "' already exists.");
                 }
                 Directory.CreateDirectory(folder);
                 return new Dictionary<string, object> { { "id", "folder." + Relative(folder) }, { "name", name } };
@@ -201,7 +197,7 @@ namespace Microsoft.Live
                 }
                 catch (Exception ex)
                 {
-                    error = ex is LiveConnectException ? ex : new LiveConnectException("request_failed", ex.Message);
+                    error = ex is LiveConnectException ? ex : new LiveConnectException(ex.Message);
                 }
                 handlers()?.Invoke(this, new LiveOperationCompletedEventArgs(result, error, userState));
             });
@@ -245,7 +241,7 @@ namespace Microsoft.Live
 
         private static LiveConnectException NotFound(string path)
         {
-            return new LiveConnectException("resource_not_found", "The resource '" + path + "' could not be found.");
+            return new LiveConnectException("The resource '" + path + "' could not be found.");
         }
     }
 }

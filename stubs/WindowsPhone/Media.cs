@@ -51,11 +51,6 @@ namespace System.Windows.Media
     public static class Colors
     {
         public static Color Black { get { return Color.FromArgb(0xFF, 0, 0, 0); } }
-        public static Color White { get { return Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF); } }
-        public static Color Red { get { return Color.FromArgb(0xFF, 0xFF, 0, 0); } }
-        public static Color Green { get { return Color.FromArgb(0xFF, 0, 0x80, 0); } }
-        public static Color Blue { get { return Color.FromArgb(0xFF, 0, 0, 0xFF); } }
-        public static Color Gray { get { return Color.FromArgb(0xFF, 0x80, 0x80, 0x80); } }
         public static Color Magenta { get { return Color.FromArgb(0xFF, 0xFF, 0, 0xFF); } }
         public static Color Transparent { get { return Color.FromArgb(0, 0xFF, 0xFF, 0xFF); } }
 
@@ -82,7 +77,6 @@ namespace System.Windows.Media
 
     public class Brush : DependencyObject
     {
-        public double Opacity { get; set; } = 1;
     }
 
     public class SolidColorBrush : Brush

@@ -91,16 +91,6 @@ namespace System.Windows.Navigation
             this.frame = frame;
         }
 
-        public bool CanGoBack
-        {
-            get { return frame.CanGoBack; }
-        }
-
-        public Uri Source
-        {
-            get { return frame.Source; }
-        }
-
         public bool Navigate(Uri source)
         {
             return frame.Navigate(source);

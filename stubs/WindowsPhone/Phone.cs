@@ -15,9 +15,7 @@ using WindowsPhone;
 
 namespace Microsoft.Phone.Controls
 {
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, LandscapeLeft = 18 }
-
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
+    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2 }
 
     public class OrientationChangedEventArgs : EventArgs
     {
@@ -29,9 +27,6 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
         public IApplicationBar ApplicationBar { get; set; }
-        public PageOrientation Orientation { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
-        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e)
         {
@@ -80,7 +75,6 @@ namespace Microsoft.Phone.Controls
         private int selectedIndex;
 
         public object Title { get; set; }
-        public object DefaultItem { get; set; }
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
@@ -105,8 +99,6 @@ namespace Microsoft.Phone.Controls
     // Selects its first item when it gets items; refuses an item it does not hold.
     public class ListPicker : Selector
     {
-        public object Header { get; set; }
-
         protected override void OnItemsChanged()
         {
             base.OnItemsChanged();
@@ -147,8 +139,6 @@ namespace Microsoft.Phone.Controls
     {
         private DateTime? value = DateTime.Today;
 
-        public object Header { get; set; }
-
         public DateTime? Value
         {
             get { return value; }
@@ -169,26 +159,14 @@ namespace Microsoft.Phone.Controls
 
     public class ToggleSwitch : ContentControl
     {
-        public object Header { get; set; }
         public bool? IsChecked { get; set; }
 
         public event EventHandler<RoutedEventArgs> Click;
-        public event EventHandler<RoutedEventArgs> Checked;
-        public event EventHandler<RoutedEventArgs> Unchecked;
 
         internal void Toggle()
         {
             IsChecked = IsChecked != true;
-            var args = new RoutedEventArgs { OriginalSource = this };
-            if (IsChecked == true)
-            {
-                Checked?.Invoke(this, args);
-            }
-            else
-            {
-                Unchecked?.Invoke(this, args);
-            }
-            Click?.Invoke(this, args);
+            Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
     }
 
@@ -199,14 +177,10 @@ namespace Microsoft.Phone.Controls
 
     public class ContextMenu : ItemsControl
     {
-        public bool IsOpen { get; set; }
-
         public event RoutedEventHandler Opened;
-        public event RoutedEventHandler Closed;
 
         internal void Open()
         {
-            IsOpen = true;
             Opened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
     }
@@ -252,18 +226,12 @@ namespace Microsoft.Phone.Shell
 
     public interface IApplicationBar
     {
-        bool IsVisible { get; set; }
-        bool IsMenuEnabled { get; set; }
-        double Opacity { get; set; }
         IList Buttons { get; }
         IList MenuItems { get; }
     }
 
     public class ApplicationBar : IApplicationBar
     {
-        public bool IsVisible { get; set; } = true;
-        public bool IsMenuEnabled { get; set; } = true;
-        public double Opacity { get; set; } = 1;
         public IList Buttons { get; } = new List<object>();
         public IList MenuItems { get; } = new List<object>();
     }
@@ -299,9 +267,7 @@ namespace Microsoft.Phone.Shell
     public class StandardTileData : ShellTileData
     {
         public Uri BackgroundImage { get; set; }
-        public int? Count { get; set; }
         public string BackTitle { get; set; }
-        public string BackContent { get; set; }
         public Uri BackBackgroundImage { get; set; }
     }
 
@@ -334,11 +300,6 @@ namespace Microsoft.Phone.Shell
             tiles.Add(new ShellTile(navigationUri, initialData));
         }
 
-        public void Update(ShellTileData data)
-        {
-            Data = data;
-        }
-
         public void Delete()
         {
             tiles.Remove(this);
@@ -351,9 +312,7 @@ namespace Microsoft.Phone.Tasks
     public class EmailComposeTask
     {
         public string To { get; set; }
-        public string Cc { get; set; }
         public string Subject { get; set; }
-        public string Body { get; set; }
 
         public void Show()
         {
@@ -385,10 +344,6 @@ namespace Microsoft.Phone.Net.NetworkInformation
 {
     public static class DeviceNetworkInformation
     {
-        public static bool IsNetworkAvailable
-        {
-            get { return true; }
-        }
     }
 }
 
@@ -396,9 +351,5 @@ namespace Microsoft.Phone.Info
 {
     public static class DeviceExtendedProperties
     {
-        public static object GetValue(string propertyName)
-        {
-            return null;
-        }
     }
 }

@@ -20,12 +20,6 @@ namespace System.Windows
 
     public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
 
-    public enum TextWrapping { Wrap = 2, NoWrap = 1 }
-
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
-
-    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
-
     public static class MessageBox
     {
         public static MessageBoxResult Show(string messageBoxText)
@@ -76,9 +70,7 @@ namespace System.Windows
         public event EventHandler<GestureEventArgs> Tap;
         public event MouseButtonEventHandler MouseLeftButtonDown;
         public event MouseButtonEventHandler MouseLeftButtonUp;
-        public event MouseEventHandler MouseEnter;
         public event KeyEventHandler KeyDown;
-        public event KeyEventHandler KeyUp;
         public event RoutedEventHandler GotFocus;
         public event RoutedEventHandler LostFocus;
 
@@ -91,12 +83,6 @@ namespace System.Windows
         {
             MouseLeftButtonDown?.Invoke(this, new MouseButtonEventArgs { OriginalSource = this });
             MouseLeftButtonUp?.Invoke(this, new MouseButtonEventArgs { OriginalSource = this });
-        }
-
-        internal void RaiseKey(Key key)
-        {
-            KeyDown?.Invoke(this, new KeyEventArgs(key) { OriginalSource = this });
-            KeyUp?.Invoke(this, new KeyEventArgs(key) { OriginalSource = this });
         }
 
         internal void RaiseGotFocus()
@@ -116,9 +102,6 @@ namespace System.Windows
 
         public string Name { get; set; }
         public object Tag { get; set; }
-        public object DataContext { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
         public DependencyObject Parent { get; internal set; }
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
 
@@ -158,11 +141,6 @@ namespace System.Windows
                 return value;
             }
             set { values[key] = value; }
-        }
-
-        public int Count
-        {
-            get { return values.Count; }
         }
 
         public void Add(object key, object value)
@@ -238,11 +216,9 @@ namespace System.Windows.Resources
         public StreamResourceInfo(Stream stream, string contentType)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }
 
@@ -252,11 +228,6 @@ namespace System.Windows.Threading
     {
         internal static Dispatcher Current = new Dispatcher();
         internal readonly Queue<Action> Queue = new Queue<Action>();
-
-        public bool CheckAccess()
-        {
-            return true;
-        }
 
         public void BeginInvoke(Action a)
         {
@@ -307,8 +278,6 @@ namespace System.Windows.Input
         public bool Handled { get; set; }
     }
 
-    public delegate void MouseEventHandler(object sender, MouseEventArgs e);
-
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
 
     public class KeyEventArgs : RoutedEventArgs
@@ -319,7 +288,6 @@ namespace System.Windows.Input
         }
 
         public Key Key { get; private set; }
-        public int PlatformKeyCode { get; set; }
         public bool Handled { get; set; }
     }
 

@@ -81,9 +81,7 @@ namespace WindowsPhone
 
         public static FrameworkElement LoadTemplate(DataTemplate template, object item)
         {
-            var row = (FrameworkElement)new XamlLoader(template.Component, new Dictionary<string, object>(), item).Build(template.Xaml, null);
-            row.DataContext = item;
-            return row;
+            return (FrameworkElement)new XamlLoader(template.Component, new Dictionary<string, object>(), item).Build(template.Xaml, null);
         }
 
         private static XDocument Read(Assembly assembly, string path)

@@ -20,13 +20,10 @@ namespace Microsoft.Xna.Framework.Audio
     {
         private readonly string name;
 
-        private SoundEffect(string name, int length)
+        private SoundEffect(string name)
         {
             this.name = name;
-            Duration = TimeSpan.FromSeconds(length / 88200.0);
         }
-
-        public TimeSpan Duration { get; private set; }
 
         public static SoundEffect FromStream(Stream stream)
         {
@@ -38,7 +35,7 @@ namespace Microsoft.Xna.Framework.Audio
                 throw new ArgumentException("Ensure that the specified stream contains valid PCM mono or stereo wave data.");
             }
             var file = stream as FileStream;
-            return new SoundEffect(file == null ? "sound" : Path.GetFileName(file.Name), bytes.Length);
+            return new SoundEffect(file == null ? "sound" : Path.GetFileName(file.Name));
         }
 
         public bool Play()
@@ -66,10 +63,6 @@ namespace Microsoft.Xna.Framework.Audio
         {
             effect.Play();
         }
-
-        public void Stop()
-        {
-        }
     }
 }
 
@@ -77,10 +70,6 @@ namespace Microsoft.Xna.Framework.Media
 {
     public static class MediaPlayer
     {
-        public static bool GameHasControl
-        {
-            get { return true; }
-        }
     }
 }
 
@@ -89,7 +78,5 @@ namespace Microsoft.Advertising.Mobile.UI
     // Ad service stand-in: shows no ads.
     public class AdControl : System.Windows.Controls.Control
     {
-        public string ApplicationId { get; set; }
-        public string AdUnitId { get; set; }
     }
 }
