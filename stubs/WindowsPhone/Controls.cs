@@ -289,6 +289,7 @@ namespace System.Windows.Controls.Primitives
     public class Selector : ItemsControl
     {
         private int selectedIndex = -1;
+        private object selected;
 
         public event SelectionChangedEventHandler SelectionChanged;
 
@@ -325,8 +326,9 @@ namespace System.Windows.Controls.Primitives
 
         protected override void OnItemsSourceChanged()
         {
-            object old = SelectedItem;
+            object old = selected;
             selectedIndex = -1;
+            selected = null;
             RaiseSelectionChanged(old == null ? new List<object>() : new List<object> { old }, new List<object>());
         }
 
@@ -335,6 +337,7 @@ namespace System.Windows.Controls.Primitives
             if (selectedIndex >= Items.Count)
             {
                 selectedIndex = -1;
+                selected = null;
             }
         }
 
@@ -344,9 +347,10 @@ namespace System.Windows.Controls.Primitives
             {
                 return;
             }
-            object old = SelectedItem;
+            object old = selected;
             selectedIndex = index;
             object now = SelectedItem;
+            selected = now;
             RaiseSelectionChanged(old == null ? new List<object>() : new List<object> { old },
                                   now == null ? new List<object>() : new List<object> { now });
         }
