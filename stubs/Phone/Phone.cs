@@ -75,109 +75,151 @@ namespace WindowsPhone
             string[] words = command.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string verb = words.Length > 0 ? words[0] : "";
             string rest = words.Length > 1 ? command.Trim().Substring(command.Trim().IndexOf(' ') + 1) : "";
-            switch (verb)
+            if (verb == "open" || verb == "tile" || verb == "tiles" || verb == "ok" || verb == "cancel")
             {
-                case "open":
-                    return Start(rest);
-                case "tiles":
-                    Tiles();
-                    return said.ToString();
-                case "tile":
-                    return Start(ShellTile.ActiveTiles.ElementAt(int.Parse(rest)).NavigationUri.OriginalString);
-                case "ok":
-                case "cancel":
-                    Answers.Enqueue(verb);
-                    return said.ToString();
+                return Host(verb, rest);
             }
             if (IsClosed || Page == null)
             {
                 Say("the app is not running: open it first");
                 return said.ToString();
             }
-            PhoneHost.Run(() => Do(verb, words, rest));
+            Action touch;
+            try
+            {
+                touch = Resolve(verb, words, rest);
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is IndexOutOfRangeException || ex is InvalidOperationException)
+            {
+                Say("can't do that: " + ex.Message);
+                return said.ToString();
+            }
+            PhoneHost.Run(touch);
             PhoneHost.Pump();
             return said.ToString();
         }
 
-        private void Do(string verb, string[] words, string rest)
+        // The touches that the phone itself answers, whether the app runs or not.
+        private string Host(string verb, string rest)
         {
             switch (verb)
             {
-                case "show":
-                    Say(Show());
+                case "open":
+                    return Start(rest);
+                case "tile":
+                    int index;
+                    if (!int.TryParse(rest, out index) || index < 0 || index >= ShellTile.ActiveTiles.Count())
+                    {
+                        Say("no tile " + rest);
+                        return said.ToString();
+                    }
+                    return Start(ShellTile.ActiveTiles.ElementAt(index).NavigationUri.OriginalString);
+                case "tiles":
+                    Tiles();
                     break;
+                default:
+                    Answers.Enqueue(verb);
+                    break;
+            }
+            return said.ToString();
+        }
+
+        // Finds what the touch is aimed at; a name, row or item that is not there throws here,
+        // before the app is touched.
+        private Action Resolve(string verb, string[] words, string rest)
+        {
+            string name = words.Length > 1 ? words[1] : "";
+            switch (verb)
+            {
+                case "show":
+                    return () => Say(Show());
                 case "tap":
                     if (words.Length > 2)
                     {
                         int row = int.Parse(words[2]);
-                        var list = Find<ItemsControl>(words[1]);
-                        (list as Selector)?.Select(row);
-                        list.Rows[row].RaiseTap();
+                        var list = Find<ItemsControl>(name);
+                        FrameworkElement tapped = list.Rows[row];
+                        return () =>
+                        {
+                            (list as Selector)?.Select(row);
+                            tapped.RaiseTap();
+                        };
                     }
-                    else
-                    {
-                        Tap(Find<UIElement>(words[1]));
-                    }
-                    break;
+                    return Tap(Find<UIElement>(name));
                 case "select":
-                    Find<Selector>(words[1]).Select(int.Parse(words[2]));
-                    break;
+                    {
+                        var list = Find<Selector>(name);
+                        int row = int.Parse(words[2]);
+                        if (row < 0 || row >= list.Items.Count)
+                        {
+                            throw new ArgumentException(name + " has no row " + row);
+                        }
+                        return () => list.Select(row);
+                    }
                 case "hold":
-                    Hold(Find<ItemsControl>(words[1]).Rows[int.Parse(words[2])], string.Join(" ", words.Skip(3)));
-                    break;
+                    return Hold(Find<ItemsControl>(name).Rows[int.Parse(words[2])], string.Join(" ", words.Skip(3)));
                 case "type":
                     {
-                        var box = Find<TextBox>(words[1]);
-                        string text = rest.Length > words[1].Length ? rest.Substring(words[1].Length + 1) : "";
-                        box.RaiseGotFocus();
-                        box.Text = text;
-                        box.SelectionStart = text.Length;
-                        box.RaiseLostFocus();
+                        var box = Find<TextBox>(name);
+                        string text = rest.Length > name.Length ? rest.Substring(name.Length + 1) : "";
+                        return () =>
+                        {
+                            box.RaiseGotFocus();
+                            box.Text = text;
+                            box.SelectionStart = text.Length;
+                            box.RaiseLostFocus();
+                        };
                     }
-                    break;
                 case "pick":
                     {
-                        var picker = Find<ListPicker>(words[1]);
-                        string value = rest.Substring(words[1].Length + 1);
+                        var picker = Find<ListPicker>(name);
+                        string value = rest.Length > name.Length ? rest.Substring(name.Length + 1) : "";
                         object item = picker.Items.Cast<object>().FirstOrDefault(i => i.ToString() == value);
                         if (item == null)
                         {
-                            Say(words[1] + " has no item " + value);
-                            return;
+                            throw new ArgumentException(name + " has no item " + value);
                         }
-                        picker.SelectedItem = item;
-                        picker.RaiseLostFocus();
+                        return () =>
+                        {
+                            picker.SelectedItem = item;
+                            picker.RaiseLostFocus();
+                        };
                     }
-                    break;
                 case "date":
                     {
-                        var picker = Find<DatePicker>(words[1]);
-                        picker.Value = DateTime.ParseExact(words[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
-                        picker.RaiseLostFocus();
+                        var picker = Find<DatePicker>(name);
+                        DateTime value = DateTime.ParseExact(words[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                        return () =>
+                        {
+                            picker.Value = value;
+                            picker.RaiseLostFocus();
+                        };
                     }
-                    break;
                 case "pan":
-                    Page.FindNames().Values.OfType<Panorama>().First().Pan(int.Parse(words[1]));
-                    break;
+                    {
+                        Panorama panorama = Page.FindNames().Values.OfType<Panorama>().First();
+                        int pane = int.Parse(name);
+                        if (pane < 0 || pane >= panorama.Items.Count)
+                        {
+                            throw new ArgumentException("the panorama has no pane " + pane);
+                        }
+                        return () => panorama.Pan(pane);
+                    }
                 case "bar":
                 case "menu":
                     {
                         IList items = verb == "bar" ? Page.ApplicationBar.Buttons : Page.ApplicationBar.MenuItems;
-                        var item = (ApplicationBarMenuItem)items[int.Parse(words[1])];
+                        var item = (ApplicationBarMenuItem)items[int.Parse(name)];
                         if (!item.IsEnabled)
                         {
-                            Say(item.Text + " is off");
-                            return;
+                            throw new ArgumentException(item.Text + " is off");
                         }
-                        item.RaiseClick();
+                        return item.RaiseClick;
                     }
-                    break;
                 case "back":
-                    Frame.BackKey();
-                    break;
+                    return Frame.BackKey;
                 default:
-                    Say("unknown command " + verb);
-                    break;
+                    throw new ArgumentException("unknown command " + verb);
             }
         }
 
@@ -191,49 +233,49 @@ namespace WindowsPhone
             return found;
         }
 
-        private void Tap(UIElement element)
+        private Action Tap(UIElement element)
         {
             var control = element as Control;
             if (control != null && !control.IsEnabled)
             {
-                Say(control.Name + " is off");
-                return;
+                throw new ArgumentException(control.Name + " is off");
             }
             if (element is ToggleSwitch)
             {
-                ((ToggleSwitch)element).Toggle();
+                return ((ToggleSwitch)element).Toggle;
             }
-            else if (element is SignInButton)
+            if (element is SignInButton)
             {
-                ((SignInButton)element).Press();
+                return ((SignInButton)element).Press;
             }
-            else if (element is ButtonBase)
+            if (element is ButtonBase)
             {
-                ((ButtonBase)element).RaiseClick();
+                return ((ButtonBase)element).RaiseClick;
             }
-            else
+            return () =>
             {
                 element.RaiseMouseDownUp();
                 element.RaiseTap();
-            }
+            };
         }
 
-        private void Hold(FrameworkElement row, string header)
+        private Action Hold(FrameworkElement row, string header)
         {
             ContextMenu menu = Tree(row).Select(e => ContextMenuService.GetContextMenu(e)).FirstOrDefault(m => m != null);
             if (menu == null)
             {
-                Say("the row has no context menu");
-                return;
+                throw new ArgumentException("the row has no context menu");
             }
-            menu.Open();
             MenuItem item = menu.Items.OfType<MenuItem>().FirstOrDefault(i => (i.Header ?? "").ToString() == header);
             if (item == null)
             {
-                Say("the context menu has no item " + header);
-                return;
+                throw new ArgumentException("the context menu has no item " + header);
             }
-            item.RaiseClick();
+            return () =>
+            {
+                menu.Open();
+                item.RaiseClick();
+            };
         }
 
         private void Tiles()
