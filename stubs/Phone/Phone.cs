@@ -118,7 +118,7 @@ namespace WindowsPhone
                     Tiles();
                     break;
                 default:
-                    Answers.Enqueue(verb);
+                    Say("no message box is open");
                     break;
             }
             return said.ToString();
