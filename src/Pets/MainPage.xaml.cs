@@ -1377,8 +1377,8 @@ namespace DogManager.Pets
         }
 
         /// <summary>
-        /// Asks for confirmation, then removes its Start tile and this pet's entry from pet_list.xml, deletes the
-        /// pet's XML file and goes back. Cancel leaves both files untouched.
+        /// Asks for confirmation, then removes this pet's Start tile, its entry from pet_list.xml
+        /// and its XML file, and goes back. Cancel leaves both files untouched.
         /// </summary>
         private void DeletePet()
         {
