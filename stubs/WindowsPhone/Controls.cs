@@ -31,11 +31,6 @@ namespace System.Windows.Controls
         public Brush Foreground { get; set; }
 
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
-
-        public bool Focus()
-        {
-            return true;
-        }
     }
 
     public class ContentControl : Control
@@ -62,11 +57,8 @@ namespace System.Windows.Controls
     {
     }
 
-    public enum Orientation { Vertical, Horizontal }
-
     public class StackPanel : Panel
     {
-        public Orientation Orientation { get; set; }
     }
 
     public class Border : FrameworkElement

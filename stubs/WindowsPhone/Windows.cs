@@ -233,11 +233,6 @@ namespace System.Windows.Threading
         {
             Queue.Enqueue(a);
         }
-
-        public void BeginInvoke(Delegate d, params object[] args)
-        {
-            Queue.Enqueue(() => d.DynamicInvoke(args));
-        }
     }
 
     // Keeps its settings only: it never ticks.
@@ -266,7 +261,6 @@ namespace System.Windows.Input
 
     public class GestureEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 
     public class MouseEventArgs : RoutedEventArgs
@@ -275,7 +269,6 @@ namespace System.Windows.Input
 
     public class MouseButtonEventArgs : MouseEventArgs
     {
-        public bool Handled { get; set; }
     }
 
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
@@ -288,7 +281,6 @@ namespace System.Windows.Input
         }
 
         public Key Key { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
@@ -312,7 +304,6 @@ namespace System.Windows.Documents
 {
     public class Run
     {
-        public string Text { get; set; }
     }
 }
 
