@@ -318,6 +318,10 @@ namespace System.Windows.Controls.Primitives
 
         protected override void OnItemsSourceChanged()
         {
+            if (selectedIndex < 0)
+            {
+                return;
+            }
             object old = selected;
             selectedIndex = -1;
             selected = null;

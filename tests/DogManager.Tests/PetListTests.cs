@@ -23,6 +23,17 @@ namespace DogManager.Tests
         }
 
         [Fact]
+        public void SecondStartWithAnEmptyListLeavesEditAndDeleteOff()
+        {
+            Phone.Answers.Enqueue("cancel");
+            Phone.Start();
+            Phone.Answers.Enqueue("cancel");
+            Phone.Start();
+
+            Assert.Contains("[1] edit (off), [2] delete (off)", Phone.Show());
+        }
+
+        [Fact]
         public void FirstRunOkOpensTheAddPage()
         {
             Phone.Answers.Enqueue("ok");
@@ -40,9 +51,9 @@ namespace DogManager.Tests
             string screen = Phone.Show();
             Assert.Contains("] Rex | Beagle", screen);
             Assert.Contains("] Thomas the very lo... | Siamese", screen);
-            Assert.Contains("* No name | Parrot", screen);
+            Assert.Contains("] No name | Parrot", screen);
             Assert.Contains("PageTitle: Pet List", screen);
-            Assert.Contains("[1] edit, [2] delete", screen);
+            Assert.Contains("[1] edit (off), [2] delete (off)", screen);
         }
 
         [Fact]
@@ -68,6 +79,7 @@ namespace DogManager.Tests
         {
             Pets(new[] { Rex, "Rex", "Dog", "Male", "Beagle" });
             Phone.Start();
+            Phone.Touch("select listBoxPetList 0");
             Phone.Answers.Enqueue("cancel");
             Phone.Touch("bar 2");
 
@@ -80,6 +92,7 @@ namespace DogManager.Tests
         {
             Pets(new[] { Rex, "Rex", "Dog", "Male", "Beagle" });
             Phone.Start();
+            Phone.Touch("select listBoxPetList 0");
             Phone.Answers.Enqueue("ok");
             Phone.Answers.Enqueue("cancel");
             Phone.Touch("bar 2");
@@ -106,6 +119,7 @@ namespace DogManager.Tests
         {
             Pets(new[] { Rex, "Rex", "Dog", "Male", "Beagle" });
             Phone.Start();
+            Phone.Touch("select listBoxPetList 0");
             Assert.Contains("/PetEdit?msg=" + Rex, Phone.Touch("bar 1"));
             Phone.Start();
             Assert.Contains("/PetMain?msg=" + Rex, Phone.Touch("tap listBoxPetList 0"));

@@ -38,7 +38,7 @@ namespace DogManager.Tests
             Assert.Equal("Cat", Info(file, "pet_type"));
             Assert.Equal("Female", Info(file, "pet_gender"));
             Assert.Equal("Yes", Info(file, "pet_spaded"));
-            Assert.Contains("[0]* Rex | Beagle", Phone.Show());
+            Assert.Contains("[0] Rex | Beagle", Phone.Show());
         }
 
         [Fact]
