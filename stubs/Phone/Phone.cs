@@ -230,6 +230,10 @@ namespace WindowsPhone
             {
                 throw new ArgumentException("the page has no " + typeof(T).Name + " " + name);
             }
+            if (found is UIElement && Hidden((UIElement)(object)found))
+            {
+                throw new ArgumentException(name + " is hidden");
+            }
             return found;
         }
 
