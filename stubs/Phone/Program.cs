@@ -11,7 +11,7 @@ namespace WindowsPhone
             phone.ReadAnswer = Console.ReadLine;
             phone.Start();
             string line;
-            while (!phone.IsClosed && (line = Console.ReadLine()) != null)
+            while ((line = Console.ReadLine()) != null)
             {
                 if (line.Trim().Length > 0)
                 {
