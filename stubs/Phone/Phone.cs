@@ -35,11 +35,6 @@ namespace WindowsPhone
         // Asked for an answer when none is queued (the console reads the next line).
         public Func<string> ReadAnswer { get; set; }
 
-        public bool IsClosed
-        {
-            get { return PhoneHost.IsClosed; }
-        }
-
         public PhoneApplicationFrame Frame { get; private set; }
 
         public PhoneApplicationPage Page
@@ -79,7 +74,7 @@ namespace WindowsPhone
             {
                 return Host(verb, rest);
             }
-            if (IsClosed || Page == null)
+            if (PhoneHost.IsClosed || Page == null)
             {
                 Say("the app is not running: open it first");
                 return said.ToString();
@@ -230,7 +225,7 @@ namespace WindowsPhone
             {
                 throw new ArgumentException("the page has no " + typeof(T).Name + " " + name);
             }
-            if (found is UIElement && Hidden((UIElement)(object)found))
+            if (Hidden(found as UIElement))
             {
                 throw new ArgumentException(name + " is hidden");
             }
