@@ -117,15 +117,11 @@ namespace System.Windows.Controls
             get { return backStack.Count > 0; }
         }
 
-        // Set while a navigation is queued: the back key then leaves it to that navigation.
-        internal bool Pending { get; private set; }
-
         public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
 
         public bool Navigate(Uri source)
         {
-            Pending = true;
             Dispatcher.BeginInvoke(() => NavigateNow(source));
             return true;
         }
@@ -136,13 +132,11 @@ namespace System.Windows.Controls
             {
                 throw new InvalidOperationException("Cannot go back when CanGoBack is false.");
             }
-            Pending = true;
             Dispatcher.BeginInvoke(GoBackNow);
         }
 
         internal void NavigateNow(Uri source)
         {
-            Pending = false;
             Uri mapped = UriMapper == null ? source : UriMapper.MapUri(source);
             string text = mapped.OriginalString;
             int q = text.IndexOf('?');
@@ -185,7 +179,6 @@ namespace System.Windows.Controls
 
         private void GoBackNow()
         {
-            Pending = false;
             var previous = backStack.Pop();
             var args = new NavigationEventArgs(previous.Key, previous.Value, NavigationMode.Back);
             (Content as PhoneApplicationPage)?.NavigatedFrom(args);
@@ -202,14 +195,14 @@ namespace System.Windows.Controls
             page.RaiseLoaded();
         }
 
-        // The hardware back key: the page may cancel it or navigate itself; else the frame goes
-        // back, and with nothing to go back to the app closes.
+        // The hardware back key: the page may cancel it; else the frame goes back, even when the
+        // page already navigated, and with nothing to go back to the app closes.
         internal void BackKey()
         {
             var page = Content as PhoneApplicationPage;
             var args = new CancelEventArgs();
             page?.BackKeyPress(args);
-            if (args.Cancel || Pending)
+            if (args.Cancel)
             {
                 return;
             }
