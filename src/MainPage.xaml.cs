@@ -263,11 +263,12 @@ namespace DogManager
             }
             else
             {
+                sTempName = sTempBreed = sTempGender = sTempType = "";
                 MessageBox.Show("file does not exist");
             }
 
             // Returns the shared sTempName; when no matching file exists the message is shown and
-            // the value from the last successful read is returned.
+            // the fields are emptied, so the row shows "No name" and no icon.
             return sTempName;
         }
 
@@ -335,7 +336,7 @@ namespace DogManager
             if (result == MessageBoxResult.OK)
             {
                 //remove the pinned tile of this pet
-                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(sXMLFileName));
+                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().EndsWith("msg=" + sXMLFileName));
                 if (tile != null)
                 {
                     tile.Delete();
@@ -373,7 +374,10 @@ namespace DogManager
                 // The list file is deleted and rewritten from the in-memory document after the
                 // read stream is closed, so the file shrinks when an entry is removed.
                 storageLocation.DeleteFile("pet_list.xml");
-                storageLocation.DeleteFile(sXMLFileName);
+                if (storageLocation.FileExists(sXMLFileName))
+                {
+                    storageLocation.DeleteFile(sXMLFileName);
+                }
 
                 IsolatedStorageFileStream newFileStream = new IsolatedStorageFileStream("pet_list.xml", FileMode.OpenOrCreate, FileAccess.ReadWrite, storageLocation);
                 xmlDocument.Save(newFileStream);
@@ -486,9 +490,9 @@ namespace DogManager
         //pin the pet to the start screen
         private void contextMenuAction_Click(object sender, RoutedEventArgs e)
         {
-            // A tile already pinned for this file name, found by substring match on its URI, stops
-            // a second pin; nothing happens in that case.
-            ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(sContextMenuFileName));
+            // A tile already pinned for this file name, found by the end of its URI, stops a second
+            // pin; nothing happens in that case.
+            ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().EndsWith("msg=" + sContextMenuFileName));
             string tileImage = "";
 
             if (tile == null)
@@ -575,7 +579,7 @@ namespace DogManager
 
                 StandardTileData tileData = new StandardTileData();
                 // GetName is read a second time just to get the title; it returns sTempName, which
-                // keeps the previous pet's name if the file is not found.
+                // is empty if the file is not found.
                 tileData.Title = GetName(sContextMenuFileName);
                 tileData.BackBackgroundImage = new Uri("petPaw.png", UriKind.RelativeOrAbsolute);
                 tileData.BackgroundImage = new Uri(tileImage, UriKind.RelativeOrAbsolute);

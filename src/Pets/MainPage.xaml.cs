@@ -1388,7 +1388,7 @@ namespace DogManager.Pets
             if (messageBoxResult == MessageBoxResult.OK)
             {
                 //remove the pinned tile of this pet
-                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(sXMLFileName));
+                ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().EndsWith("msg=" + sXMLFileName));
                 if (tile != null)
                 {
                     tile.Delete();

@@ -74,22 +74,6 @@ namespace DogManager.Pets
             // Anything else means the fields load from the pet's file.
             if (settings.var1 == "T")
             {
-                settings.var1 = "T";
-                settings.var2 = tboxPetName.Text;
-                settings.var3 = listPickerPetType.SelectedItem.ToString();
-                settings.var4 = switchPetGender.Content.ToString();
-                settings.var5 = tboxPetColor.Text;
-                settings.var6 = tboxPetBreed.Text;
-                settings.var7 = tboxPetRegNum.Text;
-                settings.var8 = tboxPetChipNum.Text;
-                settings.var9 = tboxPetRabisID.Text;
-                settings.var10 = switchSpaded.Content.ToString();
-                settings.var11 = "2";
-                settings.var12 = dpPetSpaded.Value.ToString();
-                settings.var13 = dpPetVaccinated.Value.ToString();
-                settings.var14 = tboxPetEyeColor.Text;
-                settings.var15 = tboxPetInsurance.Text;
-
                 tboxPetName.Text = settings.var2;
                 listPickerPetType.SelectedItem = settings.var3;
                 if (settings.var4 == "Male")
@@ -107,6 +91,8 @@ namespace DogManager.Pets
                 tboxPetRegNum.Text = settings.var7;
                 tboxPetChipNum.Text = settings.var8;
                 tboxPetRabisID.Text = settings.var9;
+                tboxPetEyeColor.Text = settings.var14;
+                tboxPetInsurance.Text = settings.var15;
                 if (settings.var10 == "No")
                 {
                     switchSpaded.Content = "No";
@@ -216,13 +202,12 @@ namespace DogManager.Pets
                         switchSpaded.IsChecked = true;
                         dpPetSpaded.Visibility = Visibility.Visible;
                     }
-                    // The spayed date is parsed before the birthday and the vaccination date. If
-                    // it fails to parse, the FormatException skips those as well, and the rest of
-                    // the form is already filled in.
-                    dpPetSpaded.Value = DateTime.Parse(i14);
+                    // The spayed date is parsed after the birthday and the vaccination date, so an
+                    // empty one, as a pet that is not spayed may have, leaves those loaded.
                     DateTime date = DateTime.Parse(i7);
                     dpPetBirthDay.Value = date;
                     dpPetVaccinated.Value = DateTime.Parse(i12);
+                    dpPetSpaded.Value = DateTime.Parse(i14);
 
 
 
@@ -287,6 +272,7 @@ namespace DogManager.Pets
             settings.var14 = "";
             settings.var15 = "";
             settings.var16 = "";
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 
@@ -445,7 +431,7 @@ namespace DogManager.Pets
 
             // If a file with that name already exists, a GUID with its dashes removed is used
             // instead. That is 32 hex characters, for example "3f2a…" with no "-".
-            if (MainFile.FileExists(FILE_NAME))
+            if (MainFile.FileExists(FILE_NAME + ".xml"))
             {
                 FILE_NAME = Guid.NewGuid().ToString();
                 FILE_NAME = FILE_NAME.Replace("-", "");

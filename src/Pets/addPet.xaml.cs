@@ -275,6 +275,7 @@ namespace DogManager.Pets
 
             myDoc.Save(_IOstream);
             _IOstream.Close();
+            isoFile.Dispose();
             this.NavigationService.GoBack();
 
         }
@@ -288,7 +289,7 @@ namespace DogManager.Pets
 
             // One retry with a new GUID. Collisions of 128-bit GUIDs are not expected, so the
             // second name is not checked.
-            if (isoFile.FileExists(FILE_NAME))
+            if (isoFile.FileExists(FILE_NAME + ".xml"))
             {
                 FILE_NAME = Guid.NewGuid().ToString();
                 FILE_NAME = FILE_NAME.Replace("-", "");

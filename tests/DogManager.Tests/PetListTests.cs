@@ -75,6 +75,22 @@ namespace DogManager.Tests
         }
 
         [Fact]
+        public void AMissingPetFileListsNoNameAndDeletes()
+        {
+            Pets(new[] { Rex, "Rex", "Dog", "Male", "Beagle" }, new[] { Tom, "Tom", "Cat", "Female", "Siamese" });
+            Store.DeleteFile(Rex);
+
+            Assert.Contains("file does not exist", Phone.Start());
+            Assert.Contains("[0] No name\n", Phone.Show());
+            Phone.Touch("select listBoxPetList 0");
+            Phone.Answers.Enqueue("ok");
+            Phone.Touch("bar 2");
+
+            Assert.Equal(new[] { Tom }, Listed());
+            Assert.Contains("[0]* Tom | Siamese", Phone.Show());
+        }
+
+        [Fact]
         public void DeleteCancelledKeepsThePet()
         {
             Pets(new[] { Rex, "Rex", "Dog", "Male", "Beagle" });

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 using DogManager.Classes;
 using Microsoft.Phone.Shell;
 using Xunit;
@@ -114,9 +115,12 @@ namespace DogManager.Tests
         }
 
         [Fact]
-        public void EditSavesTheChangesAndKeepsTheVaccinationDate()
+        public void EditSavesTheChangesAndKeepsTheDates()
         {
             OpenRex();
+            XDocument pet = Load(Rex);
+            pet.Root.Element("info").Element("pet_spaded_date").Value = "";
+            Save(Rex, pet);
             Phone.Touch("bar 1");
             string form = Phone.Show();
             Phone.Touch("type tboxPetName Max");
@@ -135,6 +139,18 @@ namespace DogManager.Tests
             Assert.Equal("5/1/2011 12:00:00 AM", Info(Rex, "pet_vac_date"));
             Phone.Touch("back");
             Assert.Contains("[0]* Max | Beagle", Phone.Show());
+        }
+
+        [Fact]
+        public void EditRestoresUnsavedEntriesWhenOpenedAgain()
+        {
+            OpenRex();
+            Phone.Touch("bar 1");
+            Phone.Touch("type tboxPetName Zed");
+            Phone.Touch("date dpPetBirthDay 2011-02-03");
+            Phone.Touch("open /PetEdit?msg=" + Rex);
+
+            Assert.Contains("tboxPetName: [Zed]", Phone.Show());
         }
 
         [Fact]
