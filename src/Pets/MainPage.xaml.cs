@@ -924,9 +924,8 @@ namespace DogManager.Pets
                 txtblkPetName.Text = PetName.ToUpper();
                 tblkNameV.Text = PetName;
                 // The displayed birthday is the text before the first space, so "3/4/2010 12:00:00
-                // AM" shows "3/4/2010". A value with no space throws and skips every UI assignment
-                // after it.
-                tblkBirthDayV.Text = BirthDayV.Substring(0, BirthDayV.IndexOf(" "));
+                // AM" shows "3/4/2010". A value with no space shows whole.
+                tblkBirthDayV.Text = BirthDayV.Split(' ')[0];
                 tblkSpadedV.Text = SpadedDateV;
                 tblkColorV.Text = PetColor.ToUpper() + " " + PetRace.ToUpper();
                 tblkBreedV.Text = "";
@@ -992,7 +991,7 @@ namespace DogManager.Pets
                 // the "No" branch the text is set and then hidden with its label.
                 if (SpadedBoolV == "Yes")
                 {
-                    SpadedDateV = SpadedDateV.Substring(0, SpadedDateV.IndexOf(" "));
+                    SpadedDateV = SpadedDateV.Split(' ')[0];
                     tblkSpadedV.Text = SpadedDateV;
                     tblkSpadedT.Visibility = Visibility.Visible;
                     tblkSpadedV.Visibility = Visibility.Visible;

@@ -162,7 +162,9 @@ namespace DogManager.Tests
             Phone.Touch("back");
 
             Assert.Equal("Rex", Info(Rex, "pet_name"));
-            Assert.Contains("txtblkPetName: REX", Phone.Show());
+            string screen = Phone.Show();
+            Assert.Contains("txtblkPetName: REX", screen);
+            Assert.Contains("bar: [0] home, [1] add (off), [2] edit, [3] delete", screen);
         }
 
         [Fact]
