@@ -40,6 +40,9 @@ namespace DogManager
             {
                 txtLoginResult.Text = "Not signed in.";
                 txtWelcome.Visibility = Visibility.Collapsed;
+                btnShowContent.Visibility = Visibility.Collapsed;
+                btnAddFile.Visibility = Visibility.Collapsed;
+                App.Current.LiveSession = null;
                 client = null;
             }
         }

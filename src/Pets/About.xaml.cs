@@ -72,9 +72,9 @@ namespace DogManager.Pets
             catch
             {}
         
-        // This flips the flag instead of setting it, so its value depends on how many times it has
-        // been toggled before. The bar is then collapsed until a backup or restore starts.
-        customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
+        // The bar rests collapsed and still on every visit; a backup or restore flips it on and
+        // back off.
+        customIndeterminateProgressBar.IsIndeterminate = false;
 
         customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -244,6 +244,7 @@ namespace DogManager.Pets
                 btnSkyDriveExport.Visibility = System.Windows.Visibility.Collapsed;
                 btnSkyDriveImport.Visibility = System.Windows.Visibility.Collapsed;
                 client = null;
+                App.Current.LiveSession = null;
             }
 
         }
@@ -292,7 +293,7 @@ namespace DogManager.Pets
             var liveClient = new LiveConnectClient(App.Current.LiveSession);
             liveClient.PostCompleted += (s, args) => CreateFolder_Completed(s, args);
             // The first export step creates the backup folder. Success and "already exists" both
-            // continue to the folder lookup.
+            // continue to the folder lookup; any other error is shown and stops the export.
             liveClient.PostAsync("me/skydrive", skyDriveFolderData);
             
         }
@@ -307,6 +308,12 @@ namespace DogManager.Pets
             {
                 client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch2_GetCompleted);
                 client.GetAsync("/me/skydrive/files");
+            }
+            else
+            {
+                MessageBox.Show("error exporting to SkyDrive: " + e.Error.Message);
+                customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
+                customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
             }
             client.PostCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(CreateFolder_Completed);
         }
@@ -370,7 +377,7 @@ namespace DogManager.Pets
 
             customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
             customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
-            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch2_GetCompleted);
+            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch_GetCompleted);
         }
         /// <summary>
         /// Uploads every pet file named in pet_list.xml to the backup folder and returns how many
@@ -555,8 +562,14 @@ namespace DogManager.Pets
             string sFull = null;
             Object modelName=null;
             // Only the first completion after an import click is processed. Any later completion
-            // delivered to this handler is ignored.
-            if (iFetchCount==0)
+            // delivered to this handler is ignored. A failed listing is shown and ends the import.
+            if (e.Error != null)
+            {
+                MessageBox.Show("problems importing files: " + e.Error.Message);
+                customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
+                customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            else if (iFetchCount==0)
             {
                 iFetchCount++;
                 data = (List<object>)e.Result["data"];
@@ -583,12 +596,12 @@ namespace DogManager.Pets
                         sbfilename = (string)ID2["name"];
                         indexend = sbfilename.IndexOf(".xml");
 
-                        // Compares each entry with every entry in the same group, itself included.
-                        // modelName ends up as the newest entry of that group. For a pet with
-                        // backups at 14:07 and 15:00, it is the 15:00 one.
+                        // Compares the newest entry so far with every entry in the same group,
+                        // itself included. modelName ends up as the newest entry of that group. For
+                        // a pet with backups at 14:07 and 15:00, it is the 15:00 one.
                         if (subfile == sbfilename.Substring(0, indexend))
                         {
-                            dt1 = StringToDate(sfilename);
+                            dt1 = StringToDate(sFull ?? sfilename);
                             dt2 = StringToDate(sbfilename);
                             int compare = DateTime.Compare(dt1, dt2);
                             if (compare < 0)
@@ -608,8 +621,11 @@ namespace DogManager.Pets
                             }
                             else if (compare > 0)
                             {
-                                sFull = sfilename;
-                                modelName = ID;
+                                if (sFull == null)
+                                {
+                                    sFull = sfilename;
+                                    modelName = ID;
+                                }
                             }
                         }
 
@@ -685,11 +701,10 @@ namespace DogManager.Pets
         }
         void OnDownloadCompleted(object sender, LiveDownloadCompletedEventArgs e)
         {
+            // Every download lowers filecount, so a failed one is not requested again.
+            filecount--;
             if (e.Result != null)
             {
-                // Only successful downloads lower filecount. After a null result, the same entry
-                // is requested again.
-                filecount--;
                 try
                 {
                     StreamReader SR = new StreamReader(e.Result);
@@ -723,7 +738,7 @@ namespace DogManager.Pets
                 MemoryStream newStream = (e.UserState as MemoryStream);
                 if (newStream != null)
                 {
-                    MessageBox.Show("good");
+                    MessageBox.Show("error: " + e.Error.Message);
                 }
             }
             client.DownloadCompleted -= new EventHandler<LiveDownloadCompletedEventArgs>(OnDownloadCompleted);

@@ -98,6 +98,7 @@ namespace DogManager.Pets
                 // .Stream then throws the NullReferenceException caught below. Other exceptions,
                 // such as an invalid WAV, are not caught here.
                 Sound = SoundEffect.FromStream(streamResourceInfo.Stream);
+                streamResourceInfo.Stream.Close();
             }
             catch (NullReferenceException)
             {

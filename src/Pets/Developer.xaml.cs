@@ -58,8 +58,8 @@ namespace DogManager.Pets
             IsolatedStorageFileStream _IOstream = null;
 
             // On a clash a new GUID is drawn once and not checked again. The check is made on the
-            // bare name, without ".xml".
-            if (isoFile.FileExists(FILE_NAME))
+            // name as stored, with ".xml".
+            if (isoFile.FileExists(FILE_NAME + ".xml"))
             {
                  FILE_NAME = Guid.NewGuid().ToString();
                  FILE_NAME = FILE_NAME.Replace("-", "");

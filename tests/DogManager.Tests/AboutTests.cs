@@ -105,8 +105,10 @@ namespace DogManager.Tests
         public void RestoreBringsBackThePetsOnceAndTheNewestBackup()
         {
             Export();
-            string newer = Path.Combine(Backup, "aaa.xml_2099_1_1_0_0.TXT");
-            File.WriteAllText(newer, File.ReadAllText(Directory.GetFiles(Backup, "aaa.xml_*").Single()).Replace("Rex", "Rexy"));
+            string rex = File.ReadAllText(Directory.GetFiles(Backup, "aaa.xml_*").Single());
+            File.WriteAllText(Path.Combine(Backup, "aaa.xml_2099_1_1_0_0.TXT"), rex.Replace("Rex", "Rexy"));
+            File.WriteAllText(Path.Combine(Backup, "aaa.xml_3_1_1_0_0.TXT"), rex.Replace("Rex", "Rexo"));
+            Directory.CreateDirectory(Path.Combine(Backup, "ccc.xml_2012_1_1_0_0.TXT"));
             foreach (string file in Store.GetFileNames())
             {
                 Store.DeleteFile(file);
@@ -114,8 +116,9 @@ namespace DogManager.Tests
 
             OpenAbout();
             Phone.Touch("tap btnSignin");
+            Assert.Contains("message box: error: ", Phone.Touch("tap btnSkyDriveImport"));
             Phone.Touch("tap btnSkyDriveImport");
-            Phone.Touch("tap btnSkyDriveImport");
+            Assert.Contains("customIndeterminateProgressBar: progress (hidden)", Phone.Show());
             Phone.Touch("back");
 
             Assert.Equal(new[] { "aaa.xml", "bbb.xml" }, Listed().OrderBy(f => f).ToArray());
@@ -123,6 +126,23 @@ namespace DogManager.Tests
             string screen = Phone.Show();
             Assert.Contains("Rexy | Beagle", screen);
             Assert.Contains("Tom | Siamese", screen);
+        }
+
+        [Fact]
+        public void CloudErrorsAreShownAndEndTheBusyBar()
+        {
+            OpenAbout();
+            Phone.Touch("tap btnSignin");
+            Directory.CreateDirectory(Path.Combine(cloud, "Ada Lovelace"));
+            File.WriteAllText(Path.Combine(cloud, "Ada Lovelace", "PetBuddy_BackUp"), "");
+            Assert.Contains("message box: problems importing files: ", Phone.Touch("tap btnSkyDriveImport"));
+            Assert.Contains("customIndeterminateProgressBar: progress (hidden)", Phone.Show());
+
+            Directory.Delete(cloud, true);
+            File.WriteAllText(cloud, "");
+            Assert.Contains("message box: error exporting to SkyDrive: ", Phone.Touch("tap btnSkyDriveExport"));
+            Assert.Contains("customIndeterminateProgressBar: progress (hidden)", Phone.Show());
+            File.Delete(cloud);
         }
 
         [Fact]
@@ -135,7 +155,10 @@ namespace DogManager.Tests
 
             Assert.Contains("txtLoginResult: Signed in.", signedIn);
             Assert.Contains("txtWelcome: Hello, Ada Lovelace!", signedIn);
-            Assert.Contains("txtLoginResult: Not signed in.", Phone.Show());
+            string signedOut = Phone.Show();
+            Assert.Contains("txtLoginResult: Not signed in.", signedOut);
+            Assert.Contains("btnShowContent: (Show content) (hidden)", signedOut);
+            Assert.Null(App.Current.LiveSession);
         }
     }
 }
