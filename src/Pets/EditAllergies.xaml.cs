@@ -216,6 +216,7 @@ namespace DogManager.Pets
             settings.var11 = "";
             settings.var12 = "";
 
+            e.Cancel = true;
             this.NavigationService.GoBack();
         }
 

@@ -338,7 +338,7 @@ namespace DogManager.Pets
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             // Clearing the stash on back discards unsaved edits, so the next visit reloads from
-            // the file. The handler then navigates itself and leaves e.Cancel unset.
+            // the file. The handler then navigates itself and cancels the key's own back.
             settings.var1 = "F";
             settings.var2 = "";
             settings.var3 = "";
@@ -352,6 +352,7 @@ namespace DogManager.Pets
             settings.var11 = "";
             settings.var12 = "";
 
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

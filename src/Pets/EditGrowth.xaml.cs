@@ -235,7 +235,8 @@ namespace DogManager.Pets
             settings.var10 = "";
             settings.var11 = "";
             settings.var12 = "";
-            // GoBack is called directly, and the event is not cancelled.
+            // GoBack is called directly, and the event is cancelled.
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

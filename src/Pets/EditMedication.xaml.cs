@@ -191,6 +191,7 @@ namespace DogManager.Pets
             settings.var10 = "";
             settings.var11 = "";
             settings.var12 = "";
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

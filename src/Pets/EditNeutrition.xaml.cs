@@ -106,6 +106,7 @@ namespace DogManager.Pets
             settings.var2 = "";
             settings.var3 = "";
             settings.var4 = "";
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

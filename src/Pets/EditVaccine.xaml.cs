@@ -242,6 +242,7 @@ namespace DogManager.Pets
             settings.var12 = "";
 
 
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 

@@ -148,6 +148,7 @@ namespace DogManager.Pets
             settings.var11 = "";
 
 
+            e.Cancel = true;
             NavigationService.GoBack();
         }
 
