@@ -186,8 +186,8 @@ namespace WindowsPhone
                         DateTime value = DateTime.ParseExact(words[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                         return () =>
                         {
-                            picker.Value = value;
                             picker.RaiseLostFocus();
+                            Frame.Pick(() => picker.Value = value);
                         };
                     }
                 case "pan":

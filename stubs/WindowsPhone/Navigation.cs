@@ -195,6 +195,16 @@ namespace System.Windows.Controls
             page.RaiseLoaded();
         }
 
+        // A date picker opens a page of its own, as on the phone: the page is left, and shown again
+        // with the picked value already set.
+        internal void Pick(Action pick)
+        {
+            var page = (PhoneApplicationPage)Content;
+            page.NavigatedFrom(new NavigationEventArgs(null, new Uri("/DatePickerPage.xaml", UriKind.Relative), NavigationMode.New));
+            pick();
+            Show(page, Source, new NavigationEventArgs(page, Source, NavigationMode.Back));
+        }
+
         // The hardware back key: the page may cancel it; else the frame goes back, even when the
         // page already navigated, and with nothing to go back to the app closes.
         internal void BackKey()

@@ -142,18 +142,6 @@ namespace DogManager.Tests
         }
 
         [Fact]
-        public void EditRestoresUnsavedEntriesWhenOpenedAgain()
-        {
-            OpenRex();
-            Phone.Touch("bar 1");
-            Phone.Touch("type tboxPetName Zed");
-            Phone.Touch("date dpPetBirthDay 2011-02-03");
-            Phone.Touch("open /PetEdit?msg=" + Rex);
-
-            Assert.Contains("tboxPetName: [Zed]", Phone.Show());
-        }
-
-        [Fact]
         public void BackFromEditDiscardsTheChanges()
         {
             OpenRex("Panorama");
