@@ -244,9 +244,10 @@ namespace DogManager.Pets
         }
 
         /// <summary>
-        /// Shared LostFocus handler for all four text boxes. Setting var1 to "T" tells PopulatePage
-        /// to restore these held values instead of reading the file when the page is shown again,
-        /// such as on return from the DatePicker's own page. The date is not held here.
+        /// Shared LostFocus handler for all four text boxes and the date picker. Setting var1 to
+        /// "T" tells PopulatePage to restore these held values instead of reading the file when
+        /// the page is shown again, such as on return from the DatePicker's own page. The date is
+        /// not held here.
         /// </summary>
         private void function_LostFocus(object sender, RoutedEventArgs e)
         {

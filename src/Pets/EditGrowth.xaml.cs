@@ -324,8 +324,9 @@ namespace DogManager.Pets
         }
 
         /// <summary>
-        /// Every text box and list picker calls this on LostFocus. It snapshots the whole form,
-        /// because leaving a field to open a picker is the moment the page may be left.
+        /// Every text box, list picker and the date picker call this on LostFocus. It snapshots the
+        /// whole form but the date, because leaving a field to open a picker is the moment the
+        /// page may be left.
         /// SelectedItem must be non-null here, or ToString throws.
         /// </summary>
         private void function_LostFocus(object sender, RoutedEventArgs e)

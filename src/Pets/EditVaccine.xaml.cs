@@ -308,8 +308,9 @@ namespace DogManager.Pets
         }
 
         /// <summary>
-        /// Shared LostFocus handler for all text boxes. It snapshots every field into settings and
-        /// sets the "T" flag, so typing survives a page reload until save or back clears it.
+        /// Shared LostFocus handler for all text boxes and the date picker. It snapshots every text
+        /// field into settings and sets the "T" flag, so typing survives a page reload until save
+        /// or back clears it.
         /// </summary>
         private void function_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {

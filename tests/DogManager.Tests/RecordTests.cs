@@ -121,6 +121,21 @@ namespace DogManager.Tests
         }
 
         [Theory]
+        [InlineData("btnAddNutrition;type tboxNeutritionType Kibble", 1, "listBoxNeutritionList", "dpNeutritionDate")]
+        [InlineData("btnAddVaccine;type tboxVaccineName Rabies", 4, "listBoxVaccineList", "dpVaccineDate")]
+        [InlineData("btnAddGrowth;type tboxWeight 12", 5, "listBoxGrowthList", "dpGrowthDate")]
+        [InlineData("btnAddExercise;type tboxDuration 30", 6, "listBoxExerciseList", "dpExerciseDate")]
+        [InlineData("btnAddGroom;type tboxGroomCost 12", 7, "listBoxGroomList", "dpGroomDate")]
+        public void EditKeepsThePickedDate(string add, int pane, string list, string picker)
+        {
+            Open("Panorama");
+            Touches("tap " + add + ";bar 0;pan " + pane + ";select " + list + " 0;bar 2");
+            Phone.Touch("date " + picker + " 2012-05-03");
+
+            Assert.Contains(picker + ": date 5/3/2012", Phone.Show());
+        }
+
+        [Theory]
         [InlineData("btnAddNutrition;type tboxNeutritionType Kibble", 1, "listBoxNeutritionList", "PanoramaNutrition", "neutrients")]
         [InlineData("btnAddMedication;type tboxMedName Pill", 2, "listBoxMedicationsList", "PanoramaMedications", "medications")]
         [InlineData("btnAddAllergy;type tboxName Pollen", 3, "listBoxAllergiesList", "PanoramaAllergies", "allergies")]
