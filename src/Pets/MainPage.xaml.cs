@@ -491,6 +491,7 @@ namespace DogManager.Pets
         /// </summary>
         public double LastGroomDateVD;
         public double TotalCostV = 0;
+        DogManager.Classes.AppSettings settings = new DogManager.Classes.AppSettings();
         #endregion
         public PetMain2()
         {
@@ -518,7 +519,8 @@ namespace DogManager.Pets
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
-
+            // As on the pet list, entries an edit page held unsaved are dropped here.
+            settings.var1 = "F";
             PopulatePage();
         }
 

@@ -33,6 +33,8 @@ namespace DogManager.Pets
 
         private string sArrowColor;
 
+        DogManager.Classes.AppSettings settings = new DogManager.Classes.AppSettings();
+
         public PetGeneral()
         {
             InitializeComponent();
@@ -141,10 +143,12 @@ namespace DogManager.Pets
 
         /// <summary>
         /// Loaded fires after OnNavigatedTo, so sXMLFileName is already set when PopulatePage opens
-        /// the file.
+        /// the file. As on the pet list, entries an edit page held unsaved are dropped here, also
+        /// when a Start tile opened this page.
         /// </summary>
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
+            settings.var1 = "F";
             PopulatePage();
         }
 

@@ -135,6 +135,18 @@ namespace DogManager.Tests
             Assert.Contains(picker + ": date 5/3/2012", Phone.Show());
         }
 
+        [Fact]
+        public void EntriesLeftUnsavedDoNotFillTheNextRecord()
+        {
+            Open("Panorama");
+            Touches("tap btnAddVets;type tboxVetName Who;bar 0;tap btnAddVets;type tboxVetName House;bar 0");
+            Touches("pan 8;select listBoxVetsList 0;bar 2;type tboxVetName Zed");
+            Phone.Start("/PetMain2?msg=" + Rex);
+            Touches("pan 8;select listBoxVetsList 1;bar 2");
+
+            Assert.Contains("tboxVetName: [Who]", Phone.Show());
+        }
+
         [Theory]
         [InlineData("btnAddNutrition;type tboxNeutritionType Kibble", 1, "listBoxNeutritionList", "PanoramaNutrition", "neutrients")]
         [InlineData("btnAddMedication;type tboxMedName Pill", 2, "listBoxMedicationsList", "PanoramaMedications", "medications")]
