@@ -396,12 +396,12 @@ namespace DogManager.Pets
             string sName = null;
             int i=0;
             // Pet file names are the text of each pet element under the root pets element.
-            foreach (var todo in from todos in xdoc.Elements("pets")
-                                from todo in todos.Descendants("pet")
-                                select todo)
+            foreach (var pet in from pets in xdoc.Elements("pets")
+                                from pet in pets.Descendants("pet")
+                                select pet)
             {
                 i++;
-                sName = todo.Value.ToString();
+                sName = pet.Value.ToString();
                  // GetXDoc returns null when the file is missing. That makes the following PetXDOC
                  // accesses throw.
                  PetXDOC = GetXDoc(sName);
@@ -776,11 +776,11 @@ namespace DogManager.Pets
             // derived the guid. First() throws when pet_guid is missing, and OnDownloadCompleted's
             // parse catch absorbs that.
             string filetosearch = xdoc1.Descendants("pet").Descendants("info").Descendants("pet_guid").First().Value.ToString()+".xml"; 
-            foreach (var todo in from todos in xdoc.Elements("pets")
-                                 from todo in todos.Descendants("pet")
-                                 select todo)
+            foreach (var pet in from pets in xdoc.Elements("pets")
+                                 from pet in pets.Descendants("pet")
+                                 select pet)
             {                
-                if (todo.Value.ToString() == filetosearch)
+                if (pet.Value.ToString() == filetosearch)
                 {
                     bexists = true;
                 }

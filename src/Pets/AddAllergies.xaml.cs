@@ -179,32 +179,32 @@ namespace DogManager.Pets
             }
 
 
-            string petguid;
+            string allergyguid;
             // A new id is made for every save, so saving the same name twice gives two entries.
             Guid g = Guid.NewGuid();            // creates a new unique guid
-            petguid = g.ToString();
+            allergyguid = g.ToString();
             // Removing the dashes turns the 36-character guid text into 32 hex digits.
-            petguid = petguid.Replace("-", "");     // removes extra formatting 
+            allergyguid = allergyguid.Replace("-", "");     // removes extra formatting 
 
             
-            IsolatedStorageFile bdfstorage = IsolatedStorageFile.GetUserStoreForApplication();
+            IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
 
             XDocument loaded = null;
 
-            IsolatedStorageFileStream New_stream = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, bdfstorage);
+            IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, isoStore);
             // Loading reads the stream to its end, so the position is set back to 0 before saving;
             // the save then writes from the start of the same file instead of appending a second
             // document after the first.
-            loaded = XDocument.Load(New_stream);
-            New_stream.Position = 0;
+            loaded = XDocument.Load(fileStream);
+            fileStream.Position = 0;
 
             XElement root = loaded.Root.Element("allergies");
 
-            XElement New_petbreed = new XElement("allergy",
+            XElement newAllergy = new XElement("allergy",
                      new XElement("allergy_name", sName),
                      new XElement("allergy_reaction", sReaction),
                      new XElement("allergy_notes", sNotes),
-                     new XElement("allergy_guid", petguid)
+                     new XElement("allergy_guid", allergyguid)
                      );
 
             // When the root has no "allergies" child, root is null and AddFirst throws; the catch
@@ -213,7 +213,7 @@ namespace DogManager.Pets
             try
             {
                 // AddFirst puts the newest allergy at the top of the list.
-                root.AddFirst(New_petbreed);
+                root.AddFirst(newAllergy);
             }
             catch
             {
@@ -221,13 +221,13 @@ namespace DogManager.Pets
                 XElement mainnode = loaded.Root;
                 mainnode.Add(root2);
                 root = loaded.Root.Element("allergies");
-                root.AddFirst(New_petbreed);
+                root.AddFirst(newAllergy);
             }
 
 
             // The save goes through the still-open stream that was rewound after loading.
-            loaded.Save(New_stream);
-            New_stream.Close();
+            loaded.Save(fileStream);
+            fileStream.Close();
 
             
             

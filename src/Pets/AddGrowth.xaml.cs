@@ -195,11 +195,11 @@ namespace DogManager.Pets
                 var writer = new StreamWriter(fileStream);
 
                 // Find the elements
-                XElement _dogs = xml.Root.Element("grows");
+                XElement growsNode = xml.Root.Element("grows");
                 // These element names are the stored record format. Any page that reads growth
                 // entries must use the same names. Optional fields left blank are still written,
                 // as empty elements.
-                XElement dog = new XElement("growth", new XElement("grow_date", mydateGrowth),
+                XElement newGrowth = new XElement("growth", new XElement("grow_date", mydateGrowth),
                                                     new XElement("grow_weight", mygrowthvalue),
                                                     new XElement("grow_weightU", mygrowthvalueunits),
                                                     new XElement("grow_height", mygrowthHvalue),
@@ -212,7 +212,7 @@ namespace DogManager.Pets
                                                     new XElement("grow_guid", growthguid));
 
                 // Add a new element
-                _dogs.AddFirst(dog);
+                growsNode.AddFirst(newGrowth);
 
                 // AddFirst puts the newest entry at the front, so readers see entries newest
                 // first.

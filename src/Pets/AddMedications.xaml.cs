@@ -127,7 +127,7 @@ namespace DogManager.Pets
                 StreamWriter myWriterInstance = new StreamWriter(isoFileStream);
 
                 /* Stream in the XML */
-                XElement dogRoot = myDoc.Root.Element("medications");
+                XElement medicationsNode = myDoc.Root.Element("medications");
                 XElement MedToAdd = new XElement("med",
                        new XElement("med_name", my_med_name),
                        new XElement("med_dosage", my_med_dosage),
@@ -141,7 +141,7 @@ namespace DogManager.Pets
                        );
                 // AddFirst puts the newest medication at the top of the list, ahead of earlier
                 // entries.
-                dogRoot.AddFirst(MedToAdd);
+                medicationsNode.AddFirst(MedToAdd);
                 
                 myDoc.Save(isoFileStream);
 

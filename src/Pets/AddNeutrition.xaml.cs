@@ -129,7 +129,7 @@ namespace DogManager.Pets
                 XElement nodeNeutritions = xdoc.Root.Element("neutrients");
 
                 // meal entry
-                XElement diaryItem = new XElement("meal",
+                XElement mealItem = new XElement("meal",
                                             new XElement("neutri_date", sDate),
                                             new XElement("neutri_type", sType),
                                             new XElement("neutri_cost", sCost),
@@ -141,7 +141,7 @@ namespace DogManager.Pets
                     // When the root has no "neutrients" element, nodeNeutritions is null and this
                     // throws NullReferenceException; the catch then creates the node under the
                     // root and adds the meal there.
-                    nodeNeutritions.AddFirst(diaryItem);
+                    nodeNeutritions.AddFirst(mealItem);
                 }
                 catch
                 {
@@ -149,7 +149,7 @@ namespace DogManager.Pets
                     XElement root = xdoc.Root;
                     root.Add(newNodeNeutritions);
                     nodeNeutritions = xdoc.Root.Element("neutrients");
-                    nodeNeutritions.AddFirst(diaryItem);
+                    nodeNeutritions.AddFirst(mealItem);
                 }
                 // GUARDO
                 xdoc.Save(fileStream);

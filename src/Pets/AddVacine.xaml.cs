@@ -207,14 +207,14 @@ namespace DogManager.Pets
           string sGuid = gg.ToString();
           sGuid = sGuid.Replace("-", "");
 
-          IsolatedStorageFile storeAppPhonebook;
+          IsolatedStorageFile petStore;
           XDocument xDoc = null;
 
 
-          storeAppPhonebook = IsolatedStorageFile.GetUserStoreForApplication();
+          petStore = IsolatedStorageFile.GetUserStoreForApplication();
          
           // The file is opened once and then both read and rewritten through the same stream.
-          IsolatedStorageFileStream oStream = new IsolatedStorageFileStream(this.sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, storeAppPhonebook);
+          IsolatedStorageFileStream oStream = new IsolatedStorageFileStream(this.sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, petStore);
           xDoc = XDocument.Load(oStream);
           // Rewinding before Save writes the document over the old content from the start. Because
           // an element has just been added, the new content is longer than the old.

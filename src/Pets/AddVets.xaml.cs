@@ -203,9 +203,9 @@ namespace DogManager.Pets
             catch
             {
                 //no records so create first parent stub
-                XElement toDoStub = new XElement("vets");
+                XElement vetsNode = new XElement("vets");
                 XElement root = myDoc.Root;
-                root.Add(toDoStub);
+                root.Add(vetsNode);
 
                 //get the new parent element
                 vetsElement = myDoc.Root.Element("vets");

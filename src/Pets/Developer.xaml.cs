@@ -71,9 +71,9 @@ namespace DogManager.Pets
                 // the document longer than before, so every old byte is overwritten.
                 _IOstream.Position = 0;
                 StreamWriter _writer = (new StreamWriter(_IOstream));
-                var _xDocTestElem = myDoc.Root;
-                XElement _Instance = new XElement("pet", FILE_NAME + ".xml");
-                _xDocTestElem.AddFirst(_Instance);
+                var root = myDoc.Root;
+                XElement newPet = new XElement("pet", FILE_NAME + ".xml");
+                root.AddFirst(newPet);
 
                 myDoc.Save(_IOstream);
                 _IOstream.Close();

@@ -224,20 +224,20 @@ namespace DogManager.Pets
         {
             using (IsolatedStorageFile i_file = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                XDocument loadedJobsData = null;
+                XDocument loadedAllergyData = null;
                 XDocument xml = null;
 
                 using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, i_file))
                 {
-                    loadedJobsData = XDocument.Load(fileStream);
+                    loadedAllergyData = XDocument.Load(fileStream);
                     // Changes only the name, reaction and notes of the matching allergy. Its guid
                     // and all other records stay as loaded.
-                    loadedJobsData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_name").Value = tboxName.Text;
-                    loadedJobsData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_reaction").Value = listPickerReaction.SelectedItem.ToString();
-                    loadedJobsData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_notes").Value = textBoxNotes.Text;
+                    loadedAllergyData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_name").Value = tboxName.Text;
+                    loadedAllergyData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_reaction").Value = listPickerReaction.SelectedItem.ToString();
+                    loadedAllergyData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_notes").Value = textBoxNotes.Text;
 
-                    loadedJobsData.Save(fileStream);
-                    xml = loadedJobsData;
+                    loadedAllergyData.Save(fileStream);
+                    xml = loadedAllergyData;
 
                     fileStream.Close();
                     fileStream.Dispose();

@@ -363,9 +363,9 @@ namespace DogManager.Pets
             try { docOpen.Element("pet").Element("info").Element("pet_eyecolor").Value = sPetEyeColor; }
             catch 
             {
-                XElement refamily = docOpen.Element("pet").Element("info");
-                XElement newEmployee = new XElement("pet_eyecolor", sPetEyeColor);
-                refamily.AddFirst(newEmployee);
+                XElement infoElement = docOpen.Element("pet").Element("info");
+                XElement newElement = new XElement("pet_eyecolor", sPetEyeColor);
+                infoElement.AddFirst(newElement);
             }
             docOpen.Element("pet").Element("info").Element("pet_breed").Value = sPetBreed;
             docOpen.Element("pet").Element("info").Element("pet_birthday").Value = sPetBirthDate;
@@ -378,9 +378,9 @@ namespace DogManager.Pets
             try { docOpen.Element("pet").Element("info").Element("pet_insurance").Value = sPetInsurance; }
             catch
             {
-                XElement refamily = docOpen.Element("pet").Element("info");
-                XElement newEmployee = new XElement("pet_insurance", sPetInsurance);
-                refamily.AddFirst(newEmployee);
+                XElement infoElement = docOpen.Element("pet").Element("info");
+                XElement newElement = new XElement("pet_insurance", sPetInsurance);
+                infoElement.AddFirst(newElement);
             }
             docOpen.Element("pet").Element("info").Element("pet_spaded").Value = sPetSpaded;
             docOpen.Element("pet").Element("info").Element("pet_spaded_date").Value = sPetSpadedDate;
@@ -445,12 +445,12 @@ namespace DogManager.Pets
 
             StreamWriter sw = new StreamWriter(oStream);
 
-            XElement refamily = doc.Root;
+            XElement root = doc.Root;
             // The list entry stores the file name with ".xml" added, for example "abc" becomes
             // <pet>abc.xml</pet>.
-            XElement newEmployee = new XElement("pet", FILE_NAME + ".xml");
+            XElement newPet = new XElement("pet", FILE_NAME + ".xml");
 
-            refamily.AddFirst(newEmployee);
+            root.AddFirst(newPet);
 
             doc.Save(oStream);
 

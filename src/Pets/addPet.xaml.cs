@@ -247,13 +247,13 @@ namespace DogManager.Pets
             myDoc.Save(_IOstream);
             _IOstream.Position = 0;
             StreamWriter _writer = (new StreamWriter(_IOstream));
-            var _xDocTestElem = myDoc.Root;
+            var root = myDoc.Root;
             checked
             {
                 // Nullable dates are written with ToString, so an unset picker stores an empty
                 // element rather than failing. The spaded date is written even when the switch
                 // says "No" and the picker is hidden.
-                XElement _Instance = new XElement("info", new object[]
+                XElement infoElement = new XElement("info", new object[]
 	{
 		new XElement("pet_name", tboxPetName.Text),
 		new XElement("pet_type", listPickerPetType.SelectedItem.ToString()),
@@ -270,7 +270,7 @@ namespace DogManager.Pets
 		new XElement("pet_spaded", ((System.Windows.Controls.ContentControl)switchSpaded).Content.ToString()),
         new XElement("pet_spaded_date", dpPetSpaded.Value.ToString())
 	});
-                _xDocTestElem.AddFirst(_Instance);
+                root.AddFirst(infoElement);
             }
 
             myDoc.Save(_IOstream);
@@ -301,10 +301,10 @@ namespace DogManager.Pets
             myDoc = XDocument.Load(_IOstream);
             _IOstream.Position = 0;
             StreamWriter _writer = (new StreamWriter(_IOstream));
-            var _xDocTestElem = myDoc.Root;
-            XElement _Instance = new XElement("pet", FILE_NAME + ".xml");
+            var root = myDoc.Root;
+            XElement newPet = new XElement("pet", FILE_NAME + ".xml");
             // AddFirst puts the newest pet at the top of the list.
-            _xDocTestElem.AddFirst(_Instance);
+            root.AddFirst(newPet);
 
             myDoc.Save(_IOstream);
             _IOstream.Close();
