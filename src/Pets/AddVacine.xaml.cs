@@ -255,7 +255,7 @@ namespace DogManager.Pets
 
             StringBuilder value = new StringBuilder();
 
-            bool isValid = false;
+            bool bErase = false;
             bool hasDecimal = false;
             foreach (char c in tboxVacCost.Text)
             {
@@ -266,7 +266,7 @@ namespace DogManager.Pets
                         value.Append(c);
                     }
                     else
-                        isValid = true;
+                        bErase = true;
                 }
                 else
                 {
@@ -277,13 +277,13 @@ namespace DogManager.Pets
                             hasDecimal = true;    
                     }
                     else
-                        isValid = true;
+                        bErase = true;
                 }
 
                
             }
 
-            if (isValid)
+            if (bErase)
             {
                 this.tboxVacCost.Text = value.ToString();
                 this.tboxVacCost.SelectionStart = value.Length;

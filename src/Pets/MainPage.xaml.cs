@@ -157,15 +157,15 @@ namespace DogManager.Pets
             }
         }
         /// <summary>
-        /// View model for one meal row. NeuType is stored in a field named _neuName.
+        /// View model for one meal row.
         /// </summary>
         public class NeutritionClass
         {
-            private string _neuName;
+            private string _neuType;
             public string NeuType
             {
-                get { return _neuName; }
-                set { _neuName = value; }
+                get { return _neuType; }
+                set { _neuType = value; }
             }
 
             private string _neuCost;
@@ -481,15 +481,15 @@ namespace DogManager.Pets
         string sXMLFileName;
         string sSelectionGuid;
         /// <summary>
-        /// LastGroomV and LastGroomDateV are filled only from the first grooming entry in
+        /// LastGroomV and LastGroomCostV are filled only from the first grooming entry in
         /// PopulatePage and keep old values when that read fails.
         /// </summary>
         public string LastGroomV = "";
-        public string LastGroomDateV = "";
+        public string LastGroomCostV = "";
         /// <summary>
         /// Set only by PopulatePage, from the first grooming's cost.
         /// </summary>
-        public double LastGroomDateVD;
+        public double LastGroomCostVD;
         public double TotalCostV = 0;
         DogManager.Classes.AppSettings settings = new DogManager.Classes.AppSettings();
         #endregion
@@ -737,11 +737,11 @@ namespace DogManager.Pets
                     LastGroomV = ((XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_date")).First().Value).ToString();
                     LastGroomV = LastGroomV.Substring(0, LastGroomV.IndexOf(" "));
 
-                    // Despite its name, LastGroomDateV receives the first grooming's cost,
-                    // normalised through double; for "25.0" it ends up "25".
-                    LastGroomDateV = ((XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_cost")).First().Value).ToString();
-                    LastGroomDateVD = Convert.ToDouble(LastGroomDateV);
-                    LastGroomDateV = LastGroomDateVD.ToString();
+                    // LastGroomCostV receives the first grooming's cost, normalised through
+                    // double; for "25.0" it ends up "25".
+                    LastGroomCostV = ((XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_cost")).First().Value).ToString();
+                    LastGroomCostVD = Convert.ToDouble(LastGroomCostV);
+                    LastGroomCostV = LastGroomCostVD.ToString();
                 }
                 catch { }
 
@@ -878,11 +878,11 @@ namespace DogManager.Pets
             // Nothing catches them here, so the exception leaves PopulatePage.
             string PetName = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_name")).First().Value).ToString();
             string PetColor = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_color")).First().Value).ToString();
-            string PetBreed = "";
-            PetBreed = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_type")).First().Value).ToString();
+            string PetType = "";
+            PetType = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_type")).First().Value).ToString();
 
             string PetGender = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_gender")).First().Value).ToString();
-            string PetRace = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_breed")).First().Value).ToString();
+            string PetBreed = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_breed")).First().Value).ToString();
             string BirthDayV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_birthday")).First().Value).ToString();
             string RegNumV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_reg_num")).First().Value).ToString();
             MicroNumV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_chip_num")).First().Value).ToString();
@@ -929,7 +929,7 @@ namespace DogManager.Pets
                 // AM" shows "3/4/2010". A value with no space shows whole.
                 tblkBirthDayV.Text = BirthDayV.Split(' ')[0];
                 tblkSpadedV.Text = SpadedDateV;
-                tblkColorV.Text = PetColor.ToUpper() + " " + PetRace.ToUpper();
+                tblkColorV.Text = PetColor.ToUpper() + " " + PetBreed.ToUpper();
                 tblkBreedV.Text = "";
 
 

@@ -165,15 +165,15 @@ namespace DogManager.Pets
         private void textBoxDog_TextChanged(object sender, TextChangedEventArgs e)
         {
 
-            StringBuilder value = new StringBuilder();
-            StringBuilder value2 = new StringBuilder();
-            bool isValid = false;
-            bool isValid2 = false;
+            StringBuilder yearDigits = new StringBuilder();
+            StringBuilder monthDigits = new StringBuilder();
+            bool bEraseYears = false;
+            bool bEraseMonths = false;
             Double dDogAge=0;
             Double dDogTemp=0;
             Double dDogMonths=0;
             Double dDogYears=0;
-            Double dDogAgeInMonths=0;
+            Double dDogHumanAge=0;
             Double dDogAgeInYears=0;
             Double dDogAgeInRoundMonths = 0;
             // Keeps only the characters 0 to 9, so decimal points and signs are dropped and
@@ -182,19 +182,19 @@ namespace DogManager.Pets
             {
                 if ("0123456789".Contains(c.ToString()))
                 {
-                    value.Append(c);
+                    yearDigits.Append(c);
                 }
                 else {
-                    isValid = true;      
+                    bEraseYears = true;      
                 }
             }
             // Writing Text back raises TextChanged again, so this handler runs a second time on
             // the cleaned text. The caret is moved to the end so typing continues after the last
             // digit.
-            if(isValid)
+            if(bEraseYears)
             {
-                this.tbYears.Text = value.ToString();
-                this.tbYears.SelectionStart = value.Length;
+                this.tbYears.Text = yearDigits.ToString();
+                this.tbYears.SelectionStart = yearDigits.Length;
             }
             try
             {
@@ -214,22 +214,22 @@ namespace DogManager.Pets
             {
                 if ("0123456789".Contains(c.ToString()))
                 {
-                    value2.Append(c);
+                    monthDigits.Append(c);
                     
                 }
                 else {
-                    isValid2 = true;      
+                    bEraseMonths = true;      
                 }
 
                 
             }
-            if (isValid2)
+            if (bEraseMonths)
             {
-                this.tbMonths.Text = value2.ToString();
-                this.tbMonths.SelectionStart = value2.Length;
+                this.tbMonths.Text = monthDigits.ToString();
+                this.tbMonths.SelectionStart = monthDigits.Length;
             }
            
-            // Months are checked on their own, so a value of 1200 or less is accepted here even
+            // Months are checked on their own, so a yearDigits of 1200 or less is accepted here even
             // when it spans many years.
             try
             {               
@@ -273,38 +273,38 @@ namespace DogManager.Pets
 
                 // Up to 2 years each dog year counts as 10.5 human years, and after that it is 4
                 // per year plus 13. Both branches give 21 at age 2, so the curve has no jump. For
-                // example, 3 years gives 25. The InMonths name holds human years.
+                // example, 3 years gives 25.
                 if (dDogAge <= 2)
                 {
-                    dDogAgeInMonths = (10.5 * dDogAge);
+                    dDogHumanAge = (10.5 * dDogAge);
                 }
                 else
                 {
-                    dDogAgeInMonths = (4 * dDogAge) + 13;
+                    dDogHumanAge = (4 * dDogAge) + 13;
                 }
 
               
                 // Under one human year the result is shown in months. For example, 1 month gives
                 // 0.875 × 12 = 10.5, and Math.Round rounds to even, giving "10 months".
-                if (dDogAgeInMonths < 1)
+                if (dDogHumanAge < 1)
                 {
 
-                    dDogAgeInRoundMonths = dDogAgeInMonths * 12;
+                    dDogAgeInRoundMonths = dDogHumanAge * 12;
                     dDogAgeInRoundMonths = Math.Round(dDogAgeInRoundMonths, 0);
                     DogAge.Text = dDogAgeInRoundMonths.ToString() + " months";                     
                     textBlock4.Visibility = Visibility.Visible;
                     return;
 
                 }
-                else if (Math.Round(dDogAgeInMonths, 0) != Math.Round(dDogAgeInMonths, 2))
+                else if (Math.Round(dDogHumanAge, 0) != Math.Round(dDogHumanAge, 2))
                 {
                     //try to split on "."
                     string strTemp;
                     // Invariant culture guarantees "." as the separator that IndexOf looks for.
                     // For example, 15.75 is split into 15 years and .75 × 12 = 9 months.
-                    strTemp = dDogAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    strTemp = dDogHumanAge.ToString(CultureInfo.InvariantCulture);
                     strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
-                    string stemp2 = dDogAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    string stemp2 = dDogHumanAge.ToString(CultureInfo.InvariantCulture);
                     stemp2 = stemp2.Substring(stemp2.IndexOf("."));
                     Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
                     ddd = ddd * 12;
@@ -315,9 +315,9 @@ namespace DogManager.Pets
                 }
                 else
                 {
-                    // Reached when the value is whole to two decimals, so the text reads as plain
+                    // Reached when the yearDigits is whole to two decimals, so the text reads as plain
                     // years, for example "21 years".
-                    dDogAgeInYears = Math.Round(dDogAgeInMonths, 2);
+                    dDogAgeInYears = Math.Round(dDogHumanAge, 2);
                     DogAge.Text = dDogAgeInYears.ToString() + " years"; ;
                     textBlock4.Visibility = Visibility.Visible;
                 }
@@ -336,33 +336,33 @@ namespace DogManager.Pets
         /// </summary>
         private void textBoxCat_TextChanged(object sender, TextChangedEventArgs e)
         {
-            StringBuilder value = new StringBuilder();
-            StringBuilder value2 = new StringBuilder();
-            bool isValid = false;
-            bool isValid2 = false;
+            StringBuilder yearDigits = new StringBuilder();
+            StringBuilder monthDigits = new StringBuilder();
+            bool bEraseYears = false;
+            bool bEraseMonths = false;
             Double dCatAge=0;
             Double dCatTemp = 0;
             Double dCatMonths = 0;
             Double dCatYears = 0;
-            Double dCatAgeInMonths = 0;
+            Double dCatHumanAge = 0;
             Double dCatAgeInYears = 0;
             Double dCatAgeInRoundMonths = 0;
             foreach (char c in tbYearsC.Text)
             {
                 if ("0123456789".Contains(c.ToString()))
                 {
-                    value.Append(c);
+                    yearDigits.Append(c);
                 }
                 else {
-                    isValid = true;      
+                    bEraseYears = true;      
                 }
 
                
             }
-            if (isValid)
+            if (bEraseYears)
             {
-                this.tbYearsC.Text = value.ToString();
-                this.tbYearsC.SelectionStart = value.Length;
+                this.tbYearsC.Text = yearDigits.ToString();
+                this.tbYearsC.SelectionStart = yearDigits.Length;
             }
             
             try
@@ -383,20 +383,20 @@ namespace DogManager.Pets
             {
                 if ("0123456789".Contains(c.ToString()))
                 {
-                    value2.Append(c);
+                    monthDigits.Append(c);
                             
                 }
                 
                 else {
-                    isValid2 = true;      
+                    bEraseMonths = true;      
                 }
                 
 
             }
-           if (isValid2)
+           if (bEraseMonths)
            {
-               this.tbMonthsC.Text = value2.ToString();
-               this.tbMonthsC.SelectionStart = value2.Length;
+               this.tbMonthsC.Text = monthDigits.ToString();
+               this.tbMonthsC.SelectionStart = monthDigits.Length;
            }
 
            try
@@ -437,31 +437,31 @@ namespace DogManager.Pets
                 // pieces meet at 15 for age 1 and at 25 for age 2. For example, 3 years gives 29.
                 if (dCatAge <= 1)
                 {
-                    dCatAgeInMonths = (15 * dCatAge);
+                    dCatHumanAge = (15 * dCatAge);
                 }
                 else if (dCatAge > 1 && dCatAge <= 2)
                 {
-                    dCatAgeInMonths = (10 * dCatAge) + 5;
+                    dCatHumanAge = (10 * dCatAge) + 5;
                 }
                 else
                 {
-                    dCatAgeInMonths = (4 * dCatAge) + 17;
+                    dCatHumanAge = (4 * dCatAge) + 17;
                 }
-                if (dCatAgeInMonths < 1) 
+                if (dCatHumanAge < 1) 
                 {
 
-                    dCatAgeInRoundMonths = dCatAgeInMonths * 12;
+                    dCatAgeInRoundMonths = dCatHumanAge * 12;
                     dCatAgeInRoundMonths = Math.Round(dCatAgeInRoundMonths, 0);
                     CatAge.Text = dCatAgeInRoundMonths.ToString() + " months";
                     textBlock41.Visibility = Visibility.Visible;
                 }
-                else if (Math.Round(dCatAgeInMonths, 0) != Math.Round(dCatAgeInMonths, 2))
+                else if (Math.Round(dCatHumanAge, 0) != Math.Round(dCatHumanAge, 2))
                 {
                     //try to split on "."
                     string strTemp;
-                    strTemp = dCatAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    strTemp = dCatHumanAge.ToString(CultureInfo.InvariantCulture);
                     strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
-                    string stemp2 = dCatAgeInMonths.ToString(CultureInfo.InvariantCulture);
+                    string stemp2 = dCatHumanAge.ToString(CultureInfo.InvariantCulture);
                     stemp2 = stemp2.Substring(stemp2.IndexOf("."));
                     Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
                     ddd = ddd * 12;
@@ -472,7 +472,7 @@ namespace DogManager.Pets
                 }
                 else
                 {
-                    dCatAgeInYears = Math.Round(dCatAgeInMonths, 2);
+                    dCatAgeInYears = Math.Round(dCatHumanAge, 2);
                     CatAge.Text = dCatAgeInYears.ToString() + " years"; ;
 
                     textBlock41.Visibility = Visibility.Visible;

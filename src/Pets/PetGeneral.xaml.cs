@@ -28,7 +28,7 @@ namespace DogManager.Pets
         public string WidthV;
         public string LengthV;
         public string LastGroomV;
-        public string LastGroomDateV;
+        public string LastGroomCostV;
         public double TotalCostV;
 
         private string sArrowColor;
@@ -400,7 +400,7 @@ namespace DogManager.Pets
             }
 
 
-            // Every groom element overwrites LastGroomV and LastGroomDateV, so the last groom in
+            // Every groom element overwrites LastGroomV and LastGroomCostV, so the last groom in
             // document order is shown, whatever its date. TotalCostV adds each groom_cost as a
             // number. For example, costs "30" and "12.50" give 42.5. Every groom element needs
             // groom_date and groom_cost children, and the date needs a space in it.
@@ -408,7 +408,7 @@ namespace DogManager.Pets
             {
                 LastGroomV = query.Element("groom_date").Value.ToString();
                 LastGroomV = LastGroomV.Substring(0, LastGroomV.IndexOf(" "));
-                LastGroomDateV = query.Element("groom_cost").Value.ToString();
+                LastGroomCostV = query.Element("groom_cost").Value.ToString();
                 TotalCostV = Convert.ToDouble(query.Element("groom_cost").Value.ToString())+TotalCostV;
             }
 
@@ -517,7 +517,7 @@ namespace DogManager.Pets
                 tblkWidthV.Text = WidthV;
                 tblkLengthV.Text = LengthV;
                 tblkLastGroomV.Text = LastGroomV;
-                tblkLastGroomDateV.Text = LastGroomDateV;
+                tblkLastGroomCostV.Text = LastGroomCostV;
                 tblkTotalCostV.Text = TotalCostV.ToString();
             }
             catch
