@@ -44,7 +44,7 @@ namespace DogManager.Pets
         /// <summary>
         /// The newest backup entry for each pet, one entry per pet. getxdocfiles walks it in order.
         /// </summary>
-        List<Object> data4 = new List<object>();
+        List<Object> newestBackups = new List<object>();
         // Constructor
         public About()
         {
@@ -282,7 +282,7 @@ namespace DogManager.Pets
 
         private void btnExportToSkydrive_Click(object sender, RoutedEventArgs e)
         {
-            // Starts the busy indicator. clientDataFetch_GetCompleted hides it again once the
+            // Starts the busy indicator. exportFolderFetch_GetCompleted hides it again once the
             // uploads are queued.
             customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
             customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Visible;
@@ -301,12 +301,12 @@ namespace DogManager.Pets
         {
             if(e.Error==null)
             {  
-                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch2_GetCompleted);
+                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(exportRootFetch_GetCompleted);
                     client.GetAsync("/me/skydrive/files");
             }
             else if (e.Error.Message == "The resource could not be created. The resource 'PetBuddy_BackUp' already exists.")
             {
-                client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch2_GetCompleted);
+                client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(exportRootFetch_GetCompleted);
                 client.GetAsync("/me/skydrive/files");
             }
             else
@@ -318,7 +318,7 @@ namespace DogManager.Pets
             client.PostCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(CreateFolder_Completed);
         }
         string folderID;
-        void clientDataFetch2_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
+        void exportRootFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
             try
             {
@@ -340,7 +340,7 @@ namespace DogManager.Pets
                 // With no backup folder found, nothing is listed or uploaded.
                 if (folderID != null)
                 {
-                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch_GetCompleted);
+                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(exportFolderFetch_GetCompleted);
                     client.GetAsync(folderID + "/files");
                     
 
@@ -350,11 +350,11 @@ namespace DogManager.Pets
             {
                 MessageBox.Show("error importing from SkyDrive, error code 202. Please contact developer");
             }
-            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch2_GetCompleted);
+            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(exportRootFetch_GetCompleted);
         }
         int filestoPrint;
         int filecount;
-        void clientDataFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
+        void exportFolderFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
             
             int filesFound = 0;
@@ -377,7 +377,7 @@ namespace DogManager.Pets
 
             customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
             customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
-            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch_GetCompleted);
+            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(exportFolderFetch_GetCompleted);
         }
         /// <summary>
         /// Uploads every pet file named in pet_list.xml to the backup folder and returns how many
@@ -489,18 +489,18 @@ namespace DogManager.Pets
         {
             customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
             customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Visible;
-            // Resets the guard so clientDataFetch4_GetCompleted processes the listing of this
+            // Resets the guard so importFolderFetch_GetCompleted processes the listing of this
             // import run.
             iFetchCount = 0;
             var skyDriveFolderData = new Dictionary<string, object>();
 
             var liveClient = new LiveConnectClient(App.Current.LiveSession);
-            liveClient.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch3_GetCompleted);
+            liveClient.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(importRootFetch_GetCompleted);
             
             liveClient.GetAsync("/me/skydrive/files");
 
         }
-        void clientDataFetch3_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
+        void importRootFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
             try
             {
@@ -535,7 +535,7 @@ namespace DogManager.Pets
                     file.Close();
                     file.Dispose();
 
-                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch4_GetCompleted);
+                    client.GetCompleted += new EventHandler<LiveOperationCompletedEventArgs>(importFolderFetch_GetCompleted);
                     client.GetAsync(folderID + "/files");
                 }
                 else
@@ -547,14 +547,14 @@ namespace DogManager.Pets
             {
                 MessageBox.Show("problems importing files error code 201, Please contact developer");
             }
-            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch3_GetCompleted);
+            client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(importRootFetch_GetCompleted);
         }
         int iFetchCount = 0;
         /// <summary>
         /// Chooses the newest backup of each pet. Backups are grouped by the text before ".xml",
         /// and within a group the latest timestamp from StringToDate wins.
         /// </summary>
-        void clientDataFetch4_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
+        void importFolderFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
             string sfilename;
             string sbfilename;
@@ -577,23 +577,23 @@ namespace DogManager.Pets
                 DateTime dt1;
                 DateTime dt2;
 
-                List<object> data2 = (List<object>)e.Result["data"];
-                List<object> data3 = new List<object>();
+                List<object> candidates = (List<object>)e.Result["data"];
+                List<object> newestOfEach = new List<object>();
 
-                foreach (IDictionary<string, object> ID in data)
+                foreach (IDictionary<string, object> entry in data)
                 {
                     
                     SkyDriveContent fileInfo1 = new SkyDriveContent();
-                    sfilename = (string)ID["name"] ;
+                    sfilename = (string)entry["name"] ;
                     // Every name in the backup folder must contain ".xml". Otherwise IndexOf
                     // returns -1 and Substring throws.
                     indexend = sfilename.IndexOf(".xml");
                     subfile = sfilename.Substring(0, indexend);
                     sFull = null;
-                    foreach (IDictionary<string, object> ID2 in data2)
+                    foreach (IDictionary<string, object> candidate in candidates)
                     {
                         SkyDriveContent fileInfo2 = new SkyDriveContent();
-                        sbfilename = (string)ID2["name"];
+                        sbfilename = (string)candidate["name"];
                         indexend = sbfilename.IndexOf(".xml");
 
                         // Compares the newest entry so far with every entry in the same group,
@@ -607,7 +607,7 @@ namespace DogManager.Pets
                             if (compare < 0)
                             {
                                 sFull = sbfilename;
-                                modelName = ID2; 
+                                modelName = candidate; 
                             }
                             else if (compare == 0)
                             {
@@ -616,7 +616,7 @@ namespace DogManager.Pets
                                 if (sFull == null)
                                 {
                                     sFull = sfilename;
-                                    modelName = ID;
+                                    modelName = entry;
                                 }
                             }
                             else if (compare > 0)
@@ -624,7 +624,7 @@ namespace DogManager.Pets
                                 if (sFull == null)
                                 {
                                     sFull = sfilename;
-                                    modelName = ID;
+                                    modelName = entry;
                                 }
                             }
                         }
@@ -632,42 +632,42 @@ namespace DogManager.Pets
                     }
                     // Every file of a pet adds the same winning entry, so a pet with three backups
                     // adds it three times.
-                    data3.Add(modelName);
+                    newestOfEach.Add(modelName);
         
                 }
                 // Distinct compares by reference. This collapses the repeated winner of each pet
                 // to a single entry.
-                data4 = data3.Distinct().ToList();
-                data4.Count.ToString();
-                filestoPrint = data4.Count;
-                filecount = data4.Count;
+                newestBackups = newestOfEach.Distinct().ToList();
+                newestBackups.Count.ToString();
+                filestoPrint = newestBackups.Count;
+                filecount = newestBackups.Count;
                 // With an empty folder nothing is downloaded, and the progress bar stays visible.
                 if (filestoPrint != 0)
                 {
-                    client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch4_GetCompleted);
+                    client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(importFolderFetch_GetCompleted);
                     getxdocfiles();
                 }
             }
             try
             {
-                client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(clientDataFetch4_GetCompleted);
+                client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(importFolderFetch_GetCompleted);
             }
             catch { 
             }
         }
         /// <summary>
-        /// Downloads one backup per call, the entry at position filestoPrint - filecount of data4.
-        /// For 3 pets, the call with filecount 3 fetches entry 0, filecount 2 fetches entry 1, and
-        /// filecount 1 fetches entry 2. OnDownloadCompleted lowers filecount and calls this method
-        /// again.
+        /// Downloads one backup per call, the entry at position filestoPrint - filecount of
+        /// newestBackups. For 3 pets, the call with filecount 3 fetches entry 0, filecount 2 fetches
+        /// entry 1, and filecount 1 fetches entry 2. OnDownloadCompleted lowers filecount and calls
+        /// this method again.
         /// </summary>
         void getxdocfiles()
         {
-            string sFinal;
-            string sFinal2;
-            string GID2 = null;
+            string sBackupName;
+            string sListedName;
+            string fileId = null;
             int ifilecount=filestoPrint;
-            foreach (IDictionary<string, object> item in data4)
+            foreach (IDictionary<string, object> item in newestBackups)
             {
                 // ifilecount counts down from filestoPrint, so it equals filecount for exactly one
                 // entry per call.
@@ -675,18 +675,18 @@ namespace DogManager.Pets
                 {
                     foreach (IDictionary<string, object> item2 in data)
                     {
-                        sFinal = ((string)item["name"]);
-                        sFinal2 = ((string)item2["name"]);
-                        if (sFinal == sFinal2)
+                        sBackupName = ((string)item["name"]);
+                        sListedName = ((string)item2["name"]);
+                        if (sBackupName == sListedName)
                         {
-                            GID2 = ((string)item2["id"]);
+                            fileId = ((string)item2["id"]);
                             // The handler is added once per download and removed in
                             // OnDownloadCompleted, so only one download is in flight at a time.
                             client.DownloadCompleted += new EventHandler<LiveDownloadCompletedEventArgs>(OnDownloadCompleted);
                             try
                             {
                                 MemoryStream stream = new MemoryStream();
-                                client.DownloadAsync(GID2 + "/content", stream);
+                                client.DownloadAsync(fileId + "/content", stream);
                             }
                             catch (Exception ExcActive)
                             {

@@ -124,8 +124,8 @@ namespace DogManager.Pets
             // A fresh id for each visit, with the dashes stripped, so one record can be told apart
             // from the others in the file. It is unrelated to SELECTION_GUID taken from the query
             // string.
-            String SelectionGUID2 = System.Guid.NewGuid().ToString();
-            SelectionGUID2 = SelectionGUID2.Replace("-", "");
+            String sGroomGUID = System.Guid.NewGuid().ToString();
+            sGroomGUID = sGroomGUID.Replace("-", "");
 
             isoStore = IsolatedStorageFile.GetUserStoreForApplication();
 
@@ -149,7 +149,7 @@ namespace DogManager.Pets
                                 new XElement("groom_cost", sGroomCost),
                                 new XElement("groom_location", sGroomLocation),
                                 new XElement("groom_notes", sNotes),
-                                new XElement("groom_guid", SelectionGUID2)
+                                new XElement("groom_guid", sGroomGUID)
                                 );
             // AddFirst puts the newest visit at the top of the groomings list, so readers that
             // take elements in order see the latest first.

@@ -107,8 +107,8 @@ namespace DogManager.Pets
 
                 XDocument xDocument = null;
 
-                IsolatedStorageFileStream s2 = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isoStoreFile);
-                xDocument = XDocument.Load(s2);
+                IsolatedStorageFileStream loadStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isoStoreFile);
+                xDocument = XDocument.Load(loadStream);
 
                 tboxGroomStyle.Text = (from x in xDocument.Descendants("pet").Descendants("groomings").Descendants("groom")
                                        where x.Element("groom_guid").Value == SELECTION_GUID
@@ -133,8 +133,8 @@ namespace DogManager.Pets
                 DateTime sGroomDate = DateTime.Parse(sGroomEvent);
                 dpGroomDate.Value = sGroomDate;
 
-                s2.Close();
-                s2.Dispose();
+                loadStream.Close();
+                loadStream.Dispose();
                 isoStoreFile.Dispose();
             }//else
 
@@ -189,8 +189,8 @@ namespace DogManager.Pets
             XDocument xDocument = null;
             XDocument xNewDoc = null;
 
-            IsolatedStorageFileStream s2 = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isoStoreFile);
-            xDocument = XDocument.Load(s2);
+            IsolatedStorageFileStream loadStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isoStoreFile);
+            xDocument = XDocument.Load(loadStream);
 
             (from x in xDocument.Descendants("pet").Descendants("groomings").Descendants("groom")
              where x.Element("groom_guid").Value == SELECTION_GUID
@@ -213,19 +213,19 @@ namespace DogManager.Pets
              where x.Element("groom_guid").Value == SELECTION_GUID
              select x).FirstOrDefault().Element("groom_date").Value = dpGroomDate.Value.ToString();
 
-            xDocument.Save(s2);
+            xDocument.Save(loadStream);
             xNewDoc = xDocument;
 
             // The stream must be closed before DeleteFile, since isolated storage will not delete
             // a file that is still open.
-            s2.Close();
-            s2.Dispose();
+            loadStream.Close();
+            loadStream.Dispose();
             // The file is deleted and created anew, so its content is only the document written
-            // through s3.
+            // through saveStream.
             isoStoreFile.DeleteFile(sXMLFileName);
-            IsolatedStorageFileStream s3 = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite, isoStoreFile);
-            xNewDoc.Save(s3);
-            s3.Close();
+            IsolatedStorageFileStream saveStream = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite, isoStoreFile);
+            xNewDoc.Save(saveStream);
+            saveStream.Close();
             isoStoreFile.Dispose();
 
 

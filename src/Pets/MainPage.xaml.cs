@@ -1402,17 +1402,17 @@ namespace DogManager.Pets
                 XDocPets = XDocument.Load(isolatedFilteredPetsStream);
                 foreach (XElement q in XDocPets.Elements("pets").Descendants("pet"))
                 {
-                    string sPetTotalGood = q.ToString();
+                    string sPetFileName = q.ToString();
                     // Takes the text after the first five characters of the serialized element and
                     // stops at the next "<"; for "<pet>name.xml</pet>" that gives "name.xml". The
                     // match depends on a pet element with no attributes and text as its first
                     // content.
-                    sPetTotalGood = sPetTotalGood.Substring(5);
-                    sPetTotalGood = sPetTotalGood.Substring(0, sPetTotalGood.IndexOf("<"));
+                    sPetFileName = sPetFileName.Substring(5);
+                    sPetFileName = sPetFileName.Substring(0, sPetFileName.IndexOf("<"));
 
                     // Only the first matching pet entry is removed, because of the break; a
                     // duplicate entry for the same file name stays in the list.
-                    if (sPetTotalGood == sXMLFileName)
+                    if (sPetFileName == sXMLFileName)
                     {
                         q.Remove();
                         break;
@@ -1497,15 +1497,16 @@ namespace DogManager.Pets
             }
         }
         /// <summary>
-        /// L1 is the group element, L2 the entry element and L3 the guid child inside the entry,
-        /// for example "vaccines", "vaccine", "vac_guid". L2 also appears in the confirmation text.
+        /// groupName is the group element, entryName the entry element and guidName the guid child
+        /// inside the entry, for example "vaccines", "vaccine", "vac_guid". entryName also appears
+        /// in the confirmation text.
         /// </summary>
-        private void DeleteNode(string L1, string L2, string L3)
+        private void DeleteNode(string groupName, string entryName, string guidName)
         {
-            string sToBeDeleted1 = "Are you sure you want to delete this " + L2 + " entry?";
+            string sToBeDeleted = "Are you sure you want to delete this " + entryName + " entry?";
 
-            MessageBoxResult messageBoxResult1 = MessageBox.Show(sToBeDeleted1, "Deleting", MessageBoxButton.OKCancel);
-            if (messageBoxResult1 == MessageBoxResult.OK)
+            MessageBoxResult messageBoxResult = MessageBox.Show(sToBeDeleted, "Deleting", MessageBoxButton.OKCancel);
+            if (messageBoxResult == MessageBoxResult.OK)
             {
 
                 IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
@@ -1514,7 +1515,7 @@ namespace DogManager.Pets
                 IsolatedStorageFileStream isolatedStorageStreamT = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, isolatedStorage);
                 XDocFilteredPetsT = XDocument.Load(isolatedStorageStreamT);
                 // Deletes file entry
-                XDocFilteredPetsT.Descendants("pet").Descendants(L1).Descendants(L2).Where(x => x.Element(L3).Value == sSelectionGuid).Remove();
+                XDocFilteredPetsT.Descendants("pet").Descendants(groupName).Descendants(entryName).Where(x => x.Element(guidName).Value == sSelectionGuid).Remove();
 
                 // Saving to the same stream that Load read from writes at its current position,
                 // after the bytes that were read, so this save does not replace the file contents
@@ -1533,9 +1534,9 @@ namespace DogManager.Pets
 
                 // OpenOrCreate after DeleteFile always creates a new empty file here, so the
                 // document is written from position zero.
-                IsolatedStorageFileStream isolatedStorageStream23 = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, isolatedStorage);
-                XDocFilteredPetsList.Save(isolatedStorageStream23);
-                isolatedStorageStream23.Close();
+                IsolatedStorageFileStream isolatedStorageStreamNew = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, isolatedStorage);
+                XDocFilteredPetsList.Save(isolatedStorageStreamNew);
+                isolatedStorageStreamNew.Close();
 
                 // This store handle is disposed here, so any later storage access opens a new
                 // handle through GetUserStoreForApplication.

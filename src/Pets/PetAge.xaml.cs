@@ -200,9 +200,9 @@ namespace DogManager.Pets
             {
                 if (Convert.ToDouble(tbYears.Text) > 90)
                 {
-                    string strMessage2;
-                    strMessage2 = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 90 for years";
-                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+                    string strMessage;
+                    strMessage = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 90 for years";
+                    MessageBox.Show(strMessage, "Age Exceeded", MessageBoxButton.OK);
 
                     tbYears.Text = "";
                     tbMonths.Text = "";
@@ -235,9 +235,9 @@ namespace DogManager.Pets
             {               
                 if (Convert.ToDouble(tbMonths.Text) > 1200)
                 {
-                    string strMessage2;
-                    strMessage2 = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 1200 for months";
-                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+                    string strMessage;
+                    strMessage = "The oldest dog was Bluey from Australia lived to be 29! Enter a number less than 1200 for months";
+                    MessageBox.Show(strMessage, "Age Exceeded", MessageBoxButton.OK);
 
                     tbYears.Text = "";
                     tbMonths.Text = "";
@@ -304,12 +304,12 @@ namespace DogManager.Pets
                     // For example, 15.75 is split into 15 years and .75 × 12 = 9 months.
                     strTemp = dDogHumanAge.ToString(CultureInfo.InvariantCulture);
                     strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
-                    string stemp2 = dDogHumanAge.ToString(CultureInfo.InvariantCulture);
-                    stemp2 = stemp2.Substring(stemp2.IndexOf("."));
-                    Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
-                    ddd = ddd * 12;
+                    string strFraction = dDogHumanAge.ToString(CultureInfo.InvariantCulture);
+                    strFraction = strFraction.Substring(strFraction.IndexOf("."));
+                    Double dFraction = Convert.ToDouble(strFraction, CultureInfo.InvariantCulture);
+                    dFraction = dFraction * 12;
 
-                    dDogAgeInRoundMonths = Math.Round(ddd, 0);
+                    dDogAgeInRoundMonths = Math.Round(dFraction, 0);
                     DogAge.Text = strTemp + " years, " + dDogAgeInRoundMonths.ToString() + " months";
                     textBlock4.Visibility = Visibility.Visible;
                 }
@@ -369,9 +369,9 @@ namespace DogManager.Pets
             {
                 if (Convert.ToDouble(tbYearsC.Text) > 90)
                 {
-                    string strMessage2;
-                    strMessage2 = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 90 for years";
-                    MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+                    string strMessage;
+                    strMessage = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 90 for years";
+                    MessageBox.Show(strMessage, "Age Exceeded", MessageBoxButton.OK);
 
                     tbYearsC.Text = "";
                     tbMonthsC.Text = "";
@@ -403,9 +403,9 @@ namespace DogManager.Pets
            {
                if (Convert.ToDouble(tbMonthsC.Text) > 1200)
                {
-                   string strMessage2;
-                   strMessage2 = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 1200 for months";
-                   MessageBox.Show(strMessage2, "Age Exceeded", MessageBoxButton.OK);
+                   string strMessage;
+                   strMessage = "The oldest cat was Creme Puff from Austin, TX lived to be 38! Enter a number less than 1200 for months";
+                   MessageBox.Show(strMessage, "Age Exceeded", MessageBoxButton.OK);
 
                    tbYearsC.Text = "";
                    tbMonthsC.Text = "";
@@ -461,12 +461,12 @@ namespace DogManager.Pets
                     string strTemp;
                     strTemp = dCatHumanAge.ToString(CultureInfo.InvariantCulture);
                     strTemp =strTemp.Substring(0, strTemp.IndexOf("."));
-                    string stemp2 = dCatHumanAge.ToString(CultureInfo.InvariantCulture);
-                    stemp2 = stemp2.Substring(stemp2.IndexOf("."));
-                    Double ddd = Convert.ToDouble(stemp2, CultureInfo.InvariantCulture);
-                    ddd = ddd * 12;
+                    string strFraction = dCatHumanAge.ToString(CultureInfo.InvariantCulture);
+                    strFraction = strFraction.Substring(strFraction.IndexOf("."));
+                    Double dFraction = Convert.ToDouble(strFraction, CultureInfo.InvariantCulture);
+                    dFraction = dFraction * 12;
 
-                    dCatAgeInRoundMonths = Math.Round(ddd, 0);
+                    dCatAgeInRoundMonths = Math.Round(dFraction, 0);
                     CatAge.Text = strTemp + " years, " + dCatAgeInRoundMonths.ToString() + " months";
                     textBlock41.Visibility = Visibility.Visible;
                 }

@@ -141,29 +141,29 @@ namespace DogManager.Pets
 
                 // These elements are required. First() throws if any of them is missing, and
                 // nothing here catches that.
-                string i1 = doc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value.ToString();
-                string i2 = doc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value.ToString();
-                string i3 = doc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value.ToString();
-                string i4 = doc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value.ToString();
+                string sPetName = doc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value.ToString();
+                string sPetType = doc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value.ToString();
+                string sPetGender = doc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value.ToString();
+                string sPetColor = doc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value.ToString();
 
-                string i5 = "";
+                string sPetEyeColor = "";
                 // Eye colour is optional in the file. First() throws when no such element exists,
                 // so the field falls back to an empty string.
-                try { i5 = doc.Descendants("pet").Descendants("info").Descendants("pet_eyecolor").First().Value.ToString(); }
+                try { sPetEyeColor = doc.Descendants("pet").Descendants("info").Descendants("pet_eyecolor").First().Value.ToString(); }
                 catch{ }
-                string i6 = doc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value.ToString();
-                string i7 = doc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value.ToString();
-                string i8 = doc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value.ToString();
-                string i9 = doc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value.ToString();
-                string i10 = doc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value.ToString();
-                string i11= "";
+                string sPetBreed = doc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value.ToString();
+                string sPetBirthDate = doc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value.ToString();
+                string sPetRegNum = doc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value.ToString();
+                string sPetChipNum = doc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value.ToString();
+                string sPetRabisID = doc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value.ToString();
+                string sPetInsurance= "";
                 // Insurance is optional in the file in the same way. A missing element leaves it
                 // as an empty string.
-                try { i11 = doc.Descendants("pet").Descendants("info").Descendants("pet_insurance").First().Value.ToString(); }
+                try { sPetInsurance = doc.Descendants("pet").Descendants("info").Descendants("pet_insurance").First().Value.ToString(); }
                 catch { }
-                string i12 = doc.Descendants("pet").Descendants("info").Descendants("pet_vac_date").First().Value.ToString();
-                string i13 = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value.ToString();
-                string i14 = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded_date").First().Value.ToString();
+                string sPetVacDate = doc.Descendants("pet").Descendants("info").Descendants("pet_vac_date").First().Value.ToString();
+                string sPetSpaded = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value.ToString();
+                string sPetSpadedDate = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded_date").First().Value.ToString();
 
                 oStream.Close();
                 dataFile.Dispose();
@@ -171,32 +171,32 @@ namespace DogManager.Pets
                 try
                 {
 
-                    tboxPetName.Text = i1;
-                    listPickerPetType.SelectedItem = i2;
-                    if (i3 == "Male")
+                    tboxPetName.Text = sPetName;
+                    listPickerPetType.SelectedItem = sPetType;
+                    if (sPetGender == "Male")
                     {
                         switchPetGender.Content = "Male";
                         switchPetGender.IsChecked = true;
                     }
-                    else if (i3 == "Female")
+                    else if (sPetGender == "Female")
                     {
                         switchPetGender.Content = "Female";
                         switchPetGender.IsChecked = false;
                     }
-                    tboxPetColor.Text = i4;
-                    tboxPetEyeColor.Text = i5;
-                    tboxPetBreed.Text = i6;
-                    tboxPetRegNum.Text = i8;
-                    tboxPetChipNum.Text = i9;
-                    tboxPetRabisID.Text = i10;
-                    tboxPetInsurance.Text = i11;
-                    if (i13 == "No")
+                    tboxPetColor.Text = sPetColor;
+                    tboxPetEyeColor.Text = sPetEyeColor;
+                    tboxPetBreed.Text = sPetBreed;
+                    tboxPetRegNum.Text = sPetRegNum;
+                    tboxPetChipNum.Text = sPetChipNum;
+                    tboxPetRabisID.Text = sPetRabisID;
+                    tboxPetInsurance.Text = sPetInsurance;
+                    if (sPetSpaded == "No")
                     {
                         switchSpaded.Content = "No";
                         switchSpaded.IsChecked = false;
                         dpPetSpaded.Visibility = Visibility.Collapsed;
                     }
-                    else if (i13 == "Yes")
+                    else if (sPetSpaded == "Yes")
                     {
                         switchSpaded.Content = "Yes";
                         switchSpaded.IsChecked = true;
@@ -204,10 +204,10 @@ namespace DogManager.Pets
                     }
                     // The spayed date is parsed after the birthday and the vaccination date, so an
                     // empty one, as a pet that is not spayed may have, leaves those loaded.
-                    DateTime date = DateTime.Parse(i7);
+                    DateTime date = DateTime.Parse(sPetBirthDate);
                     dpPetBirthDay.Value = date;
-                    dpPetVaccinated.Value = DateTime.Parse(i12);
-                    dpPetSpaded.Value = DateTime.Parse(i14);
+                    dpPetVaccinated.Value = DateTime.Parse(sPetVacDate);
+                    dpPetSpaded.Value = DateTime.Parse(sPetSpadedDate);
 
 
 

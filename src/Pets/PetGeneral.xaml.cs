@@ -693,11 +693,11 @@ namespace DogManager.Pets
 
 
         /// <summary>
-        /// Removes every L2 entry under pet/L1 whose L3 child equals sSelectionGuid. Every L2
-        /// element there must have an L3 child. When no guid matches, nothing is removed, but the
-        /// file is still rewritten.
+        /// Removes every entryName entry under pet/groupName whose guidName child equals
+        /// sSelectionGuid. Every entryName element there must have a guidName child. When no guid
+        /// matches, nothing is removed, but the file is still rewritten.
         /// </summary>
-        private void DeleteNode(string L1, string L2, string L3)
+        private void DeleteNode(string groupName, string entryName, string guidName)
         {
             IsolatedStorageFile storeFile = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument xmlDoc = null;
@@ -707,8 +707,8 @@ namespace DogManager.Pets
                 FileMode.Open, FileAccess.ReadWrite, storeFile);
             xmlDoc = XDocument.Load(fileStream);
 
-            xmlDoc.Descendants("pet").Descendants(L1).Descendants(L2)
-                .Where(x => x.Element(L3).Value == sSelectionGuid)
+            xmlDoc.Descendants("pet").Descendants(groupName).Descendants(entryName)
+                .Where(x => x.Element(guidName).Value == sSelectionGuid)
                 .Remove();
  
             xmlDoc.Save(fileStream);
