@@ -126,8 +126,8 @@ namespace DogManager
                 IEnumerable<PetList> petQuery = from query in xmlDocument.Elements("pets").Descendants("pet")
                                                 select new PetList()
                                                 {
-                                                    Pet_FileName = query.Value.ToString(),
-                                                    Pet_Name = GetName(query.Value.ToString()),
+                                                    Pet_FileName = query.Value,
+                                                    Pet_Name = GetName(query.Value),
                                                     Pet_Type = sTempType,
                                                     Pet_Gender = sTempGender,
                                                     Pet_Breed = sTempBreed,
@@ -189,8 +189,8 @@ namespace DogManager
             IEnumerable<PetList> petQuery = from query in xmlDocument.Elements("pets").Descendants("pet")
                                             select new PetList()
                                             {
-                                                Pet_FileName = query.Value.ToString(),
-                                                Pet_Name = GetName(query.Value.ToString()),
+                                                Pet_FileName = query.Value,
+                                                Pet_Name = GetName(query.Value),
                                                 Pet_Type = sTempType,
                                                 Pet_Gender = sTempGender,
                                                 Pet_Breed = sTempBreed,
@@ -254,10 +254,10 @@ namespace DogManager
                 xmlDocument = XDocument.Load(filestream);
 
                 // First() throws when a pet file lacks one of these info elements.
-                sTempBreed = xmlDocument.Elements("pet").Elements("info").Elements("pet_breed").First().Value.ToString();
-                sTempGender = xmlDocument.Elements("pet").Elements("info").Elements("pet_gender").First().Value.ToString();
-                sTempType = xmlDocument.Elements("pet").Elements("info").Elements("pet_type").First().Value.ToString();
-                sTempName = xmlDocument.Elements("pet").Elements("info").Elements("pet_name").First().Value.ToString();
+                sTempBreed = xmlDocument.Elements("pet").Elements("info").Elements("pet_breed").First().Value;
+                sTempGender = xmlDocument.Elements("pet").Elements("info").Elements("pet_gender").First().Value;
+                sTempType = xmlDocument.Elements("pet").Elements("info").Elements("pet_type").First().Value;
+                sTempName = xmlDocument.Elements("pet").Elements("info").Elements("pet_name").First().Value;
 
                 filestream.Close();
             }
@@ -412,7 +412,7 @@ namespace DogManager
             }
 
             // Picks one of two pet pages from the set1 setting of AppSettings.
-            if (settings.set1.ToString() == "Panorama")
+            if (settings.set1 == "Panorama")
             {
                 NavigationService.Navigate(new Uri("/PetMain2?msg=" + petFileName, UriKind.RelativeOrAbsolute));
                 return;

@@ -259,7 +259,7 @@ namespace DogManager.Pets
                     {
                         if (e.Result["first_name"] != null)
                         {
-                            object FI = (object)e.Result["last_name"];
+                            object FI = e.Result["last_name"];
                         }
                     }
 
@@ -401,7 +401,7 @@ namespace DogManager.Pets
                                 select pet)
             {
                 i++;
-                sName = pet.Value.ToString();
+                sName = pet.Value;
                  // GetXDoc returns null when the file is missing. That makes the following PetXDOC
                  // accesses throw.
                  PetXDOC = GetXDoc(sName);
@@ -775,12 +775,12 @@ namespace DogManager.Pets
             // The local name is the stored pet_guid plus ".xml", matching how backupPetFiles
             // derived the guid. First() throws when pet_guid is missing, and OnDownloadCompleted's
             // parse catch absorbs that.
-            string filetosearch = xdoc1.Descendants("pet").Descendants("info").Descendants("pet_guid").First().Value.ToString()+".xml"; 
+            string filetosearch = xdoc1.Descendants("pet").Descendants("info").Descendants("pet_guid").First().Value+".xml"; 
             foreach (var pet in from pets in xdoc.Elements("pets")
                                  from pet in pets.Descendants("pet")
                                  select pet)
             {                
-                if (pet.Value.ToString() == filetosearch)
+                if (pet.Value == filetosearch)
                 {
                     bexists = true;
                 }

@@ -568,9 +568,9 @@ namespace DogManager.Pets
                     // Element(...).Value throws when a meal lacks neutri_cost. The outer catch
                     // then skips the rest of this section, leaving the list unbound and the
                     // earlier part of the count and cost total in place.
-                    if ((query.Element("neutri_cost").Value).ToString() != "")
+                    if (query.Element("neutri_cost").Value != "")
                     {
-                        TotalCostV = Convert.ToDouble((query.Element("neutri_cost").Value).ToString()) + TotalCostV;
+                        TotalCostV = Convert.ToDouble(query.Element("neutri_cost").Value) + TotalCostV;
                     }
                 }
 
@@ -609,9 +609,9 @@ namespace DogManager.Pets
                 foreach (XElement query in XDocFilteredPets.Descendants("med"))
                 {
                     iCountElements++;
-                    if ((query.Element("med_cost").Value).ToString() != "")
+                    if (query.Element("med_cost").Value != "")
                     {
-                        TotalCostV = Convert.ToDouble((query.Element("med_cost").Value).ToString()) + TotalCostV;
+                        TotalCostV = Convert.ToDouble(query.Element("med_cost").Value) + TotalCostV;
                     }
                 }
 
@@ -685,9 +685,9 @@ namespace DogManager.Pets
                 foreach (XElement query in XDocFilteredPets.Descendants("vaccine"))
                 {
                     iCountElements++;
-                    if ((query.Element("vac_cost").Value).ToString() != "")
+                    if (query.Element("vac_cost").Value != "")
                     {
-                        TotalCostV = Convert.ToDouble((query.Element("vac_cost").Value).ToString()) + TotalCostV;
+                        TotalCostV = Convert.ToDouble(query.Element("vac_cost").Value) + TotalCostV;
                     }
                 }
 
@@ -723,9 +723,9 @@ namespace DogManager.Pets
                 foreach (XElement query in XDocFilteredPets.Descendants("groom"))
                 {
                     iCountElements++;
-                    if ((query.Element("groom_cost").Value).ToString() != "")
+                    if (query.Element("groom_cost").Value != "")
                     {
-                        TotalCostV = Convert.ToDouble((query.Element("groom_cost").Value).ToString()) + TotalCostV;
+                        TotalCostV = Convert.ToDouble(query.Element("groom_cost").Value) + TotalCostV;
                     }
                 }
 
@@ -734,12 +734,12 @@ namespace DogManager.Pets
                     // The first groom element in document order is treated as the last grooming.
                     // Text before the first space becomes LastGroomV, so a date with no space
                     // makes Substring throw and leaves the rest of this block undone.
-                    LastGroomV = ((XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_date")).First().Value).ToString();
+                    LastGroomV = XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_date").First().Value;
                     LastGroomV = LastGroomV.Substring(0, LastGroomV.IndexOf(" "));
 
                     // LastGroomCostV receives the first grooming's cost, normalised through
                     // double; for "25.0" it ends up "25".
-                    LastGroomCostV = ((XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_cost")).First().Value).ToString();
+                    LastGroomCostV = XDocFilteredPets.Descendants("pet").Descendants("groomings").Descendants("groom").Descendants("groom_cost").First().Value;
                     LastGroomCostVD = Convert.ToDouble(LastGroomCostV);
                     LastGroomCostV = LastGroomCostVD.ToString();
                 }
@@ -876,33 +876,33 @@ namespace DogManager.Pets
             #region Data to be displayed
             // These First() calls throw when the info element or any of these children is missing.
             // Nothing catches them here, so the exception leaves PopulatePage.
-            string PetName = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_name")).First().Value).ToString();
-            string PetColor = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_color")).First().Value).ToString();
+            string PetName = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value;
+            string PetColor = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value;
             string PetType = "";
-            PetType = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_type")).First().Value).ToString();
+            PetType = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value;
 
-            string PetGender = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_gender")).First().Value).ToString();
-            string PetBreed = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_breed")).First().Value).ToString();
-            string BirthDayV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_birthday")).First().Value).ToString();
-            string RegNumV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_reg_num")).First().Value).ToString();
-            MicroNumV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_chip_num")).First().Value).ToString();
-            RabisV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_rabies_id")).First().Value).ToString();
+            string PetGender = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value;
+            string PetBreed = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value;
+            string BirthDayV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value;
+            string RegNumV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value;
+            MicroNumV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value;
+            RabisV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value;
             InsuranceV = "";
-            string vacDateV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_vac_date")).First().Value).ToString();
-            SpadedDateV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_spaded_date")).First().Value).ToString();
-            string SpadedBoolV = ((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_spaded")).First().Value).ToString();
+            string vacDateV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_vac_date").First().Value;
+            SpadedDateV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_spaded_date").First().Value;
+            string SpadedBoolV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value;
 
             // Eye colour and insurance are read inside try blocks, so files without these elements
             // still load and leave the value empty.
             string EyeColorV = "";
             try
             {
-                EyeColorV = (((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_eyecolor")).First().Value).ToString());
+                EyeColorV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_eyecolor").First().Value;
             }
             catch { }
             try
             {
-                InsuranceV = (((XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_insurance")).First().Value).ToString());
+                InsuranceV = XDocFilteredPets.Descendants("pet").Descendants("info").Descendants("pet_insurance").First().Value;
             }
             catch { }
 
@@ -912,10 +912,10 @@ namespace DogManager.Pets
             {
                 // These use the first growth entry in the document for the profile sizes. A
                 // missing element stops the block, which leaves the later sizes as "".
-                WeightV = ((XDocFilteredPets.Descendants("grow_weight")).First().Value.ToString() + " " + (XDocFilteredPets.Descendants("grow_weightU")).First().Value.ToString());
-                HightV = ((XDocFilteredPets.Descendants("grow_height")).First().Value.ToString() + " " + (XDocFilteredPets.Descendants("grow_heightU")).First().Value.ToString());
-                WidthV = ((XDocFilteredPets.Descendants("grow_width")).First().Value.ToString() + " " + (XDocFilteredPets.Descendants("grow_widthU")).First().Value.ToString());
-                LengthV = ((XDocFilteredPets.Descendants("grow_length")).First().Value.ToString() + " " + (XDocFilteredPets.Descendants("grow_lengthU")).First().Value.ToString());
+                WeightV = XDocFilteredPets.Descendants("grow_weight").First().Value + " " + XDocFilteredPets.Descendants("grow_weightU").First().Value;
+                HightV = XDocFilteredPets.Descendants("grow_height").First().Value + " " + XDocFilteredPets.Descendants("grow_heightU").First().Value;
+                WidthV = XDocFilteredPets.Descendants("grow_width").First().Value + " " + XDocFilteredPets.Descendants("grow_widthU").First().Value;
+                LengthV = XDocFilteredPets.Descendants("grow_length").First().Value + " " + XDocFilteredPets.Descendants("grow_lengthU").First().Value;
             }
             catch { }
             #endregion
@@ -1197,7 +1197,7 @@ namespace DogManager.Pets
                         // AddedItems is empty when a selection is cleared, for example by setting
                         // SelectedIndex to -1 on a panorama change. The catch then leaves
                         // sSelectionGuid holding its earlier value.
-                        NeutritionClassV = (((PetMain2.NeutritionClass)(e.AddedItems[0])));
+                        NeutritionClassV = (NeutritionClass)e.AddedItems[0];
                         sSelectionGuid = NeutritionClassV.NeuGuid;
                     }
                     catch { }
@@ -1205,7 +1205,7 @@ namespace DogManager.Pets
                 case 2:
                     try
                     {
-                        MedicationClass MedicationClassV = (((PetMain2.MedicationClass)(e.AddedItems[0])));
+                        MedicationClass MedicationClassV = (MedicationClass)e.AddedItems[0];
                         sSelectionGuid = MedicationClassV.MedGuid;
                     }
                     catch { }
@@ -1213,7 +1213,7 @@ namespace DogManager.Pets
                 case 3:
                     try
                     {
-                        AllergyClass AllergyClassV = (((PetMain2.AllergyClass)(e.AddedItems[0])));
+                        AllergyClass AllergyClassV = (AllergyClass)e.AddedItems[0];
                         sSelectionGuid = AllergyClassV.AllergyGuid;
                     }
                     catch { }
@@ -1221,7 +1221,7 @@ namespace DogManager.Pets
                 case 4:
                     try
                     {
-                        VaccineClass VaccineClassV = (((PetMain2.VaccineClass)(e.AddedItems[0])));
+                        VaccineClass VaccineClassV = (VaccineClass)e.AddedItems[0];
                         sSelectionGuid = VaccineClassV.VacGuid;
                     }
                     catch { }
@@ -1229,7 +1229,7 @@ namespace DogManager.Pets
                 case 5:
                     try
                     {
-                        GrowthClass GrowthClassV = (((PetMain2.GrowthClass)(e.AddedItems[0])));
+                        GrowthClass GrowthClassV = (GrowthClass)e.AddedItems[0];
                         sSelectionGuid = GrowthClassV.GrowthGuid;
                     }
                     catch { }
@@ -1237,7 +1237,7 @@ namespace DogManager.Pets
                 case 6:
                     try
                     {
-                        ExerciseClass ExerciseClassV = (((PetMain2.ExerciseClass)(e.AddedItems[0])));
+                        ExerciseClass ExerciseClassV = (ExerciseClass)e.AddedItems[0];
                         sSelectionGuid = ExerciseClassV.ExerciseGuid;
                     }
                     catch { }
@@ -1245,7 +1245,7 @@ namespace DogManager.Pets
                 case 7:
                     try
                     {
-                        GroomClass GroomClassV = (((PetMain2.GroomClass)(e.AddedItems[0])));
+                        GroomClass GroomClassV = (GroomClass)e.AddedItems[0];
                         sSelectionGuid = GroomClassV.GroomGuid;
                     }
                     catch { }
@@ -1253,7 +1253,7 @@ namespace DogManager.Pets
                 case 8:
                     try
                     {
-                        VetClass VetClassV = (((PetMain2.VetClass)(e.AddedItems[0])));
+                        VetClass VetClassV = (VetClass)e.AddedItems[0];
                         sSelectionGuid = VetClassV.VetGuid;
                     }
                     catch { }

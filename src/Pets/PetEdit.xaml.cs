@@ -141,29 +141,29 @@ namespace DogManager.Pets
 
                 // These elements are required. First() throws if any of them is missing, and
                 // nothing here catches that.
-                string sPetName = doc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value.ToString();
-                string sPetType = doc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value.ToString();
-                string sPetGender = doc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value.ToString();
-                string sPetColor = doc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value.ToString();
+                string sPetName = doc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value;
+                string sPetType = doc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value;
+                string sPetGender = doc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value;
+                string sPetColor = doc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value;
 
                 string sPetEyeColor = "";
                 // Eye colour is optional in the file. First() throws when no such element exists,
                 // so the field falls back to an empty string.
-                try { sPetEyeColor = doc.Descendants("pet").Descendants("info").Descendants("pet_eyecolor").First().Value.ToString(); }
+                try { sPetEyeColor = doc.Descendants("pet").Descendants("info").Descendants("pet_eyecolor").First().Value; }
                 catch{ }
-                string sPetBreed = doc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value.ToString();
-                string sPetBirthDate = doc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value.ToString();
-                string sPetRegNum = doc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value.ToString();
-                string sPetChipNum = doc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value.ToString();
-                string sPetRabisID = doc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value.ToString();
+                string sPetBreed = doc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value;
+                string sPetBirthDate = doc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value;
+                string sPetRegNum = doc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value;
+                string sPetChipNum = doc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value;
+                string sPetRabisID = doc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value;
                 string sPetInsurance= "";
                 // Insurance is optional in the file in the same way. A missing element leaves it
                 // as an empty string.
-                try { sPetInsurance = doc.Descendants("pet").Descendants("info").Descendants("pet_insurance").First().Value.ToString(); }
+                try { sPetInsurance = doc.Descendants("pet").Descendants("info").Descendants("pet_insurance").First().Value; }
                 catch { }
-                string sPetVacDate = doc.Descendants("pet").Descendants("info").Descendants("pet_vac_date").First().Value.ToString();
-                string sPetSpaded = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value.ToString();
-                string sPetSpadedDate = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded_date").First().Value.ToString();
+                string sPetVacDate = doc.Descendants("pet").Descendants("info").Descendants("pet_vac_date").First().Value;
+                string sPetSpaded = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value;
+                string sPetSpadedDate = doc.Descendants("pet").Descendants("info").Descendants("pet_spaded_date").First().Value;
 
                 oStream.Close();
                 dataFile.Dispose();

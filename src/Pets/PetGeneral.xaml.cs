@@ -406,10 +406,10 @@ namespace DogManager.Pets
             // groom_date and groom_cost children, and the date needs a space in it.
             foreach (XElement query in xmlDoc.Descendants("groom"))
             {
-                LastGroomV = query.Element("groom_date").Value.ToString();
+                LastGroomV = query.Element("groom_date").Value;
                 LastGroomV = LastGroomV.Substring(0, LastGroomV.IndexOf(" "));
-                LastGroomCostV = query.Element("groom_cost").Value.ToString();
-                TotalCostV = Convert.ToDouble(query.Element("groom_cost").Value.ToString())+TotalCostV;
+                LastGroomCostV = query.Element("groom_cost").Value;
+                TotalCostV = Convert.ToDouble(query.Element("groom_cost").Value)+TotalCostV;
             }
 
             IEnumerable<GroomClass> groomListData = xmlDoc.Descendants("groom").Select(query => new GroomClass
@@ -434,10 +434,10 @@ namespace DogManager.Pets
             // element in the file. Each growth element needs all four measurement children.
             foreach (XElement query in xmlDoc.Descendants("growth"))
             {
-                WeightV = query.Element("grow_weight").Value.ToString();
-                HeightV = query.Element("grow_height").Value.ToString();
-                WidthV = query.Element("grow_width").Value.ToString();
-                LengthV = query.Element("grow_length").Value.ToString();
+                WeightV = query.Element("grow_weight").Value;
+                HeightV = query.Element("grow_height").Value;
+                WidthV = query.Element("grow_width").Value;
+                LengthV = query.Element("grow_length").Value;
             }
 
             IEnumerable<GrowthClass> growthListData = xmlDoc.Descendants("growth").Select(query => new GrowthClass
@@ -479,16 +479,16 @@ namespace DogManager.Pets
 
             // First() requires a pet/info element holding each of these children. The panel is
             // filled only after all of them have been read.
-            var PetNameV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value.ToString();
-            var PetColorV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value.ToString();
-            var PetTypeV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value.ToString();
-            var PetGenderV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value.ToString();
-            var PetBreedV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value.ToString();
-            var PetBirthdayV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value.ToString();
-            var PetRegNumV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value.ToString();
-            var PetMicroNumV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value.ToString();
-            var PetRabisV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value.ToString();
-            var PetSpadedV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value.ToString();
+            var PetNameV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_name").First().Value;
+            var PetColorV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_color").First().Value;
+            var PetTypeV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_type").First().Value;
+            var PetGenderV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_gender").First().Value;
+            var PetBreedV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_breed").First().Value;
+            var PetBirthdayV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_birthday").First().Value;
+            var PetRegNumV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_reg_num").First().Value;
+            var PetMicroNumV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_chip_num").First().Value;
+            var PetRabisV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_rabies_id").First().Value;
+            var PetSpadedV = xmlDoc.Descendants("pet").Descendants("info").Descendants("pet_spaded").First().Value;
 
  
             try

@@ -210,7 +210,7 @@ namespace DogManager.Pets
             // SelectedItem is read with no null check, so this throws if the picker has nothing
             // selected.
             String MyPetType = listPickerPetType.SelectedItem.ToString();
-            String MyPetGender = ((System.Windows.Controls.ContentControl)switchPetGender).Content.ToString();
+            String MyPetGender = switchPetGender.Content.ToString();
             String MyPetBreed = tboxPetBreed.Text;
             String MyPetColor = tboxPetColor.Text;
             String MyPetEyeColor = tboxPetEyeColor.Text;
@@ -257,7 +257,7 @@ namespace DogManager.Pets
 	{
 		new XElement("pet_name", tboxPetName.Text),
 		new XElement("pet_type", listPickerPetType.SelectedItem.ToString()),
-		new XElement("pet_gender", ((System.Windows.Controls.ContentControl)switchPetGender).Content.ToString()),
+		new XElement("pet_gender", switchPetGender.Content.ToString()),
 		new XElement("pet_color", tboxPetColor.Text),
 		new XElement("pet_eyecolor", tboxPetEyeColor.Text),
 		new XElement("pet_breed", tboxPetBreed.Text),
@@ -267,7 +267,7 @@ namespace DogManager.Pets
 		new XElement("pet_rabies_id", tboxPetRabisID.Text),
         new XElement("pet_vac_date", dpPetVaccinated.Value.ToString()),
 		new XElement("pet_insurance", tboxPetInsurance.Text),
-		new XElement("pet_spaded", ((System.Windows.Controls.ContentControl)switchSpaded).Content.ToString()),
+		new XElement("pet_spaded", switchSpaded.Content.ToString()),
         new XElement("pet_spaded_date", dpPetSpaded.Value.ToString())
 	});
                 root.AddFirst(infoElement);
