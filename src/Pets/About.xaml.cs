@@ -58,9 +58,7 @@ namespace DogManager.Pets
             Image image = new Image();
             BitmapImage bmi = new BitmapImage();
             bmi.UriSource = new Uri(sImageURL, UriKind.RelativeOrAbsolute);
-            Stretch S1 = new Stretch();
-            S1 = Stretch.UniformToFill;
-            image.Stretch = S1;
+            image.Stretch = Stretch.UniformToFill;
             image.Source = bmi;
             mybackground.ImageSource = bmi;
             try
@@ -373,7 +371,7 @@ namespace DogManager.Pets
 
             // Uploads are only queued here. The count it returns is not used, and the progress bar
             // is hidden before any upload finishes.
-            backupPetFiles().ToString();
+            backupPetFiles();
 
             customIndeterminateProgressBar.IsIndeterminate = !customIndeterminateProgressBar.IsIndeterminate;
             customIndeterminateProgressBar.Visibility = System.Windows.Visibility.Collapsed;
@@ -638,7 +636,6 @@ namespace DogManager.Pets
                 // Distinct compares by reference. This collapses the repeated winner of each pet
                 // to a single entry.
                 newestBackups = newestOfEach.Distinct().ToList();
-                newestBackups.Count.ToString();
                 filestoPrint = newestBackups.Count;
                 filecount = newestBackups.Count;
                 // With an empty folder nothing is downloaded, and the progress bar stays visible.
@@ -826,35 +823,31 @@ namespace DogManager.Pets
         /// </summary>
         private DateTime StringToDate(string stringDate)
         {
-            string newRigthPart;
-            string stringDate2 = stringDate;
             int indexend = stringDate.IndexOf(".xml");
-            string newLeftPart = stringDate2.Substring(0, indexend + 4);
 
             // Searching starts after ".xml", so underscores inside the pet name itself are
             // skipped.
             int indexstart=stringDate.IndexOf("_", indexend + 4);
             int indexnext;
-            indexnext = stringDate2.IndexOf("_", indexstart + 1);
-            string year = stringDate2.Substring(indexstart + 1, indexnext - indexstart - 1);
+            indexnext = stringDate.IndexOf("_", indexstart + 1);
+            string year = stringDate.Substring(indexstart + 1, indexnext - indexstart - 1);
             int iyear = Convert.ToInt32(year);
             indexstart = indexnext;
-            indexnext = stringDate2.IndexOf("_", indexstart + 1);
-            string month = stringDate2.Substring(indexstart + 1, indexnext - indexstart - 1);
+            indexnext = stringDate.IndexOf("_", indexstart + 1);
+            string month = stringDate.Substring(indexstart + 1, indexnext - indexstart - 1);
             int imonth = Convert.ToInt32(month);
             indexstart = indexnext;
-            indexnext = stringDate2.IndexOf("_", indexstart + 1);
-            string day = stringDate2.Substring(indexstart + 1, indexnext - indexstart - 1);
+            indexnext = stringDate.IndexOf("_", indexstart + 1);
+            string day = stringDate.Substring(indexstart + 1, indexnext - indexstart - 1);
             int iday = Convert.ToInt32(day);
             indexstart = indexnext;
-            indexnext = stringDate2.IndexOf("_", indexstart + 1);
-            string hour = stringDate2.Substring(indexstart + 1, indexnext - indexstart - 1);
+            indexnext = stringDate.IndexOf("_", indexstart + 1);
+            string hour = stringDate.Substring(indexstart + 1, indexnext - indexstart - 1);
             int ihour = Convert.ToInt32(hour);
             indexstart = indexnext;
             // The minute field is bounded by ".TXT" rather than by an underscore.
-            indexnext = stringDate2.IndexOf(".TXT");
-            newRigthPart = stringDate2;
-            string minute = newRigthPart.Substring(indexstart + 1, indexnext - indexstart - 1);
+            indexnext = stringDate.IndexOf(".TXT");
+            string minute = stringDate.Substring(indexstart + 1, indexnext - indexstart - 1);
             int iminute = Convert.ToInt32(minute);
 
             DateTime dtReturn = new DateTime (iyear,imonth,iday,ihour,iminute,0);

@@ -225,7 +225,6 @@ namespace DogManager.Pets
             using (IsolatedStorageFile i_file = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 XDocument loadedAllergyData = null;
-                XDocument xml = null;
 
                 using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, i_file))
                 {
@@ -237,7 +236,6 @@ namespace DogManager.Pets
                     loadedAllergyData.Descendants("pet").Descendants("allergies").Descendants("allergy").Where(x => x.Element("allergy_guid").Value == SELECTION_GUID).FirstOrDefault().Element("allergy_notes").Value = textBoxNotes.Text;
 
                     loadedAllergyData.Save(fileStream);
-                    xml = loadedAllergyData;
 
                     fileStream.Close();
                     fileStream.Dispose();
@@ -249,7 +247,7 @@ namespace DogManager.Pets
 
                 using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Create, FileAccess.ReadWrite, i_file))
                 {
-                    xml.Save(fileStream);
+                    loadedAllergyData.Save(fileStream);
 
                     fileStream.Close();
                 }

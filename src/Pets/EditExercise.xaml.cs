@@ -268,7 +268,6 @@ namespace DogManager.Pets
         {
             IsolatedStorageFile userStorage = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument doc = null;
-            XDocument doc2 = null;
             // Opened ReadWrite with the position at 0. Save writes from there without truncating,
             // so if the new XML is shorter than the old, leftover bytes stay at the end of the
             // file.
@@ -307,8 +306,6 @@ namespace DogManager.Pets
                  dpExerciseDate.Value.ToString();
 
             doc.Save(myStreamOld);
-            // doc2 refers to the same XDocument as doc, not to a copy.
-            doc2 = doc;
             myStreamOld.Close();
             myStreamOld.Dispose();
             // Deleting the file and writing it out again from the in-memory document replaces the
@@ -316,7 +313,7 @@ namespace DogManager.Pets
             // delete and the second save, the pet file is lost.
             userStorage.DeleteFile(sXMLFileName);
             IsolatedStorageFileStream myStreamNew = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, userStorage);
-            doc2.Save(myStreamNew);
+            doc.Save(myStreamNew);
             myStreamNew.Close();
             userStorage.Dispose();
 

@@ -187,7 +187,6 @@ namespace DogManager.Pets
             IsolatedStorageFile isoStoreFile = IsolatedStorageFile.GetUserStoreForApplication();
 
             XDocument xDocument = null;
-            XDocument xNewDoc = null;
 
             IsolatedStorageFileStream loadStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isoStoreFile);
             xDocument = XDocument.Load(loadStream);
@@ -214,7 +213,6 @@ namespace DogManager.Pets
              select x).FirstOrDefault().Element("groom_date").Value = dpGroomDate.Value.ToString();
 
             xDocument.Save(loadStream);
-            xNewDoc = xDocument;
 
             // The stream must be closed before DeleteFile, since isolated storage will not delete
             // a file that is still open.
@@ -224,7 +222,7 @@ namespace DogManager.Pets
             // through saveStream.
             isoStoreFile.DeleteFile(sXMLFileName);
             IsolatedStorageFileStream saveStream = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite, isoStoreFile);
-            xNewDoc.Save(saveStream);
+            xDocument.Save(saveStream);
             saveStream.Close();
             isoStoreFile.Dispose();
 

@@ -250,7 +250,6 @@ namespace DogManager.Pets
             //okay, grab the document, and when we find the correct record, we update the values.
             IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument xGrowthDoc = null;
-            XDocument xGrowthDocSave = null;
             IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, isf);
             xGrowthDoc = XDocument.Load(isfs);
 
@@ -292,7 +291,6 @@ namespace DogManager.Pets
             // The stream is still positioned where Load finished reading, so this write goes after
             // the loaded content.
             xGrowthDoc.Save(isfs);
-            xGrowthDocSave = xGrowthDoc;
             isfs.Close();
             isfs.Dispose();
             // The file is deleted and then written fresh from the in-memory document. Its final
@@ -301,7 +299,7 @@ namespace DogManager.Pets
 
             // OpenOrCreate recreates the file that was just deleted.
             IsolatedStorageFileStream isfssave = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, isf);
-            xGrowthDocSave.Save(isfssave);
+            xGrowthDoc.Save(isfssave);
             isfssave.Close();
             // The store is disposed only after the second stream closes, because that stream was
             // opened against it.

@@ -253,7 +253,6 @@ namespace DogManager.Pets
                 IsolatedStorageFile.GetUserStoreForApplication();
 
             XDocument petSource = null;
-            XDocument petSource2 = null;
 
             using (IsolatedStorageFileStream fs = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, isoFile))
             {
@@ -280,8 +279,6 @@ namespace DogManager.Pets
                 petSource.Save(fs);
 
             }
-            // This copies the reference only; petSource2 is the same document.
-            petSource2 = petSource;
 
             // The file is then deleted and written again with CreateNew, so the final content is
             // exactly the new document. CreateNew throws if the file still exists, so the delete
@@ -290,7 +287,7 @@ namespace DogManager.Pets
 
             using (IsolatedStorageFileStream fs3 = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite, isoFile))
             {
-                petSource2.Save(fs3);
+                petSource.Save(fs3);
                 fs3.Close();
             }
 

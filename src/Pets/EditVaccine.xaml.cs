@@ -250,7 +250,6 @@ namespace DogManager.Pets
         {
             IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument doc = null;
-            XDocument ndoc = null;
 
             IsolatedStorageFileStream isfs = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, myIsolatedStorage);
             doc = XDocument.Load(isfs);
@@ -277,7 +276,6 @@ namespace DogManager.Pets
             // settings.
             doc.Descendants("pet").Descendants("vaccines").Descendants("vaccine").Where(x => x.Element("vac_guid").Value == SELECTION_GUID).FirstOrDefault().Element("vac_date").Value = dpVaccineDate.Value.ToString();
             doc.Save(isfs);
-            ndoc = doc;
             isfs.Close();
             isfs.Dispose();
 
@@ -287,7 +285,7 @@ namespace DogManager.Pets
             myIsolatedStorage.DeleteFile(sXMLFileName);
 
             IsolatedStorageFileStream isfs2 = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, myIsolatedStorage);
-            ndoc.Save(isfs2);
+            doc.Save(isfs2);
             isfs2.Close();
             myIsolatedStorage.Dispose();
 

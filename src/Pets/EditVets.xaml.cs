@@ -271,7 +271,6 @@ namespace DogManager.Pets
              //save this vet to XML file  
              IsolatedStorageFile pages = IsolatedStorageFile.GetUserStoreForApplication();  
              XDocument petXml = null;
-             XDocument temp_petXml = null;
 
              IsolatedStorageFileStream vetFile = new IsolatedStorageFileStream(sXMLFileName,
              System.IO.FileMode.Open,
@@ -303,7 +302,6 @@ namespace DogManager.Pets
 
              //save it to IsolatedStorage  
              petXml.Save(vetFile);
-             temp_petXml = petXml;
 
              // The stream must be closed and disposed before DeleteFile, because isolated storage
              // will not delete a file that is still open.
@@ -319,7 +317,7 @@ namespace DogManager.Pets
              System.IO.FileAccess.ReadWrite,
              pages);
 
-             temp_petXml.Save(temp_vetFile);  
+             petXml.Save(temp_vetFile);  
 
              temp_vetFile.Close();  
 

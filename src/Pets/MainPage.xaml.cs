@@ -1397,7 +1397,6 @@ namespace DogManager.Pets
 
                 IsolatedStorageFile FilteredPetsIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
                 XDocument XDocPets = null;
-                XDocument XDocFilteredPetsList = null;
                 IsolatedStorageFileStream isolatedFilteredPetsStream = new IsolatedStorageFileStream("pet_list.xml", System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, FilteredPetsIsolatedStorage);
                 XDocPets = XDocument.Load(isolatedFilteredPetsStream);
                 foreach (XElement q in XDocPets.Elements("pets").Descendants("pet"))
@@ -1422,7 +1421,6 @@ namespace DogManager.Pets
                 // As in DeleteNode, this save appends to the stream that was loaded from; the
                 // delete and rewrite below are what leave a clean pet_list.xml.
                 XDocPets.Save(isolatedFilteredPetsStream);
-                XDocFilteredPetsList = XDocPets;
                 isolatedFilteredPetsStream.Close();
                 isolatedFilteredPetsStream.Dispose();
 
@@ -1433,7 +1431,7 @@ namespace DogManager.Pets
 
                 IsolatedStorageFileStream isolatedFilteredPetsStream2 = new IsolatedStorageFileStream("pet_list.xml", System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, FilteredPetsIsolatedStorage);
 
-                XDocFilteredPetsList.Save(isolatedFilteredPetsStream2);
+                XDocPets.Save(isolatedFilteredPetsStream2);
 
                 isolatedFilteredPetsStream2.Close();
 
@@ -1511,7 +1509,6 @@ namespace DogManager.Pets
 
                 IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
                 XDocument XDocFilteredPetsT = null;
-                XDocument XDocFilteredPetsList = null;
                 IsolatedStorageFileStream isolatedStorageStreamT = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, isolatedStorage);
                 XDocFilteredPetsT = XDocument.Load(isolatedStorageStreamT);
                 // Deletes file entry
@@ -1521,7 +1518,6 @@ namespace DogManager.Pets
                 // after the bytes that were read, so this save does not replace the file contents
                 // on its own.
                 XDocFilteredPetsT.Save(isolatedStorageStreamT);
-                XDocFilteredPetsList = XDocFilteredPetsT;
 
                 isolatedStorageStreamT.Close();
                 isolatedStorageStreamT.Dispose();
@@ -1535,7 +1531,7 @@ namespace DogManager.Pets
                 // OpenOrCreate after DeleteFile always creates a new empty file here, so the
                 // document is written from position zero.
                 IsolatedStorageFileStream isolatedStorageStreamNew = new IsolatedStorageFileStream(sXMLFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, isolatedStorage);
-                XDocFilteredPetsList.Save(isolatedStorageStreamNew);
+                XDocFilteredPetsT.Save(isolatedStorageStreamNew);
                 isolatedStorageStreamNew.Close();
 
                 // This store handle is disposed here, so any later storage access opens a new

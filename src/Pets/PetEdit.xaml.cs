@@ -347,7 +347,6 @@ namespace DogManager.Pets
 
             var oFile = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument docOpen = null;
-            XDocument docSave = null;
             IsolatedStorageFileStream oStream = null;
             oStream = new IsolatedStorageFileStream(sXMLFileName, FileMode.Open, FileAccess.ReadWrite, oFile);
             docOpen = System.Xml.Linq.XDocument.Load(oStream);
@@ -388,14 +387,13 @@ namespace DogManager.Pets
             // This save writes at the stream's position after the load. Deleting the file and
             // saving again below leaves the file holding only the second, full write.
             docOpen.Save(oStream);
-            docSave = docOpen;
             oStream.Close();
             oStream.Dispose();
             // The copy on disk is removed and recreated so that nothing from the earlier content
             // remains in the file.
             oFile.DeleteFile(sXMLFileName);
             IsolatedStorageFileStream oStream1 = new IsolatedStorageFileStream(sXMLFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, oFile);
-            docSave.Save(oStream1);
+            docOpen.Save(oStream1);
             oStream1.Close();
             oFile.Dispose();
 

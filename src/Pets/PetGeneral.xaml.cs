@@ -701,7 +701,6 @@ namespace DogManager.Pets
         {
             IsolatedStorageFile storeFile = IsolatedStorageFile.GetUserStoreForApplication();
             XDocument xmlDoc = null;
-            XDocument xmlDocSave = null;
 
             IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(sXMLFileName,
                 FileMode.Open, FileAccess.ReadWrite, storeFile);
@@ -713,7 +712,6 @@ namespace DogManager.Pets
  
             xmlDoc.Save(fileStream);
 
-            xmlDocSave = xmlDoc;
 
             fileStream.Close();
             fileStream.Dispose();
@@ -725,7 +723,7 @@ namespace DogManager.Pets
             IsolatedStorageFileStream fileStream1 = new IsolatedStorageFileStream(sXMLFileName,
                 FileMode.CreateNew, FileAccess.ReadWrite, storeFile);
 
-            xmlDocSave.Save(fileStream1);
+            xmlDoc.Save(fileStream1);
 
             fileStream1.Close();
             storeFile.Dispose();

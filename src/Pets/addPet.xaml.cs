@@ -218,10 +218,8 @@ namespace DogManager.Pets
             String MyPetChipNum = tboxPetChipNum.Text;
             String MyPetRabisID = tboxPetRabisID.Text;
             DateTime? MyPetBirthDay = dpPetBirthDay.Value;
-            MyPetBirthDay.ToString();
             String MyPetInsurance = tboxPetInsurance.Text;
             DateTime? MyPetSpadedDate = dpPetSpaded.Value;
-            MyPetSpadedDate.ToString();
             //訂製檔名 240f5e4f336c42e8b2819c49cedc18ea
             Guid FILE_NAME = Guid.NewGuid();
             String GUID_CODE = FILE_NAME.ToString();
