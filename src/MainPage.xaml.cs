@@ -34,11 +34,11 @@ namespace DogManager
         private int backgroundindex;
 
         private AppSettings settings = new AppSettings();
-        private ImageBrush mybush = new ImageBrush();
+        private ImageBrush myBrush = new ImageBrush();
 
         public MainPage()
         {
-            mybush.ImageSource = new BitmapImage(new Uri("/DogManager;component/Images/back4.png", UriKind.Relative));
+            myBrush.ImageSource = new BitmapImage(new Uri("/DogManager;component/Images/back4.png", UriKind.Relative));
             InitializeComponent();
         }
 
@@ -436,7 +436,7 @@ namespace DogManager
             if (backgroundindex == 0)
             {
                 backgroundindex++;
-                mybush.ImageSource = new BitmapImage(new Uri("/DogManager;component/Images/back4.png", UriKind.Relative));
+                myBrush.ImageSource = new BitmapImage(new Uri("/DogManager;component/Images/back4.png", UriKind.Relative));
             }
         }
 

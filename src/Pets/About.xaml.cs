@@ -350,7 +350,7 @@ namespace DogManager.Pets
             }
             client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(exportRootFetch_GetCompleted);
         }
-        int filestoPrint;
+        int filesToRestore;
         int filecount;
         void exportFolderFetch_GetCompleted(object sender, LiveOperationCompletedEventArgs e)
         {
@@ -405,7 +405,7 @@ namespace DogManager.Pets
                  PetXDOC = GetXDoc(sName);
                  // Takes the part before ".xml" as the pet's id. For "Rex.xml" it is "Rex". A name
                  // without ".xml" makes IndexOf return -1 and Substring throw.
-                 string subpet = sName.Substring(0, sName.IndexOf(".xml"));
+                 string petId = sName.Substring(0, sName.IndexOf(".xml"));
                  try
                  {
                      // Only probes whether pet_guid exists. First() throws when it is absent, and
@@ -413,12 +413,12 @@ namespace DogManager.Pets
                      string SD = PetXDOC.Descendants("pet").Descendants("info").Descendants("pet_guid").First().ToString();
                  }
                  catch { 
-                     XElement subpet2 = PetXDOC.Root.Element("info");
+                     XElement infoElement = PetXDOC.Root.Element("info");
                      // pet_guid is inserted as the first child of info, holding the file name
                      // without ".xml". comparexdoc appends ".xml" back to it to recreate the local
                      // name.
-                     XElement GINFO = new XElement("pet_guid", subpet  );
-                     subpet2.AddFirst(GINFO);
+                     XElement guidElement = new XElement("pet_guid", petId  );
+                     infoElement.AddFirst(guidElement);
                  }
                  var inMemoryCopy = new MemoryStream();
                  var settings = new XmlWriterSettings();
@@ -557,8 +557,8 @@ namespace DogManager.Pets
             string sfilename;
             string sbfilename;
             string subfile;
-            string sFull = null;
-            Object modelName=null;
+            string sNewestName = null;
+            Object newestEntry=null;
             // Only the first completion after an import click is processed. Any later completion
             // delivered to this handler is ignored. A failed listing is shown and ends the import.
             if (e.Error != null)
@@ -587,7 +587,7 @@ namespace DogManager.Pets
                     // returns -1 and Substring throws.
                     indexend = sfilename.IndexOf(".xml");
                     subfile = sfilename.Substring(0, indexend);
-                    sFull = null;
+                    sNewestName = null;
                     foreach (IDictionary<string, object> candidate in candidates)
                     {
                         SkyDriveContent fileInfo2 = new SkyDriveContent();
@@ -595,34 +595,34 @@ namespace DogManager.Pets
                         indexend = sbfilename.IndexOf(".xml");
 
                         // Compares the newest entry so far with every entry in the same group,
-                        // itself included. modelName ends up as the newest entry of that group. For
-                        // a pet with backups at 14:07 and 15:00, it is the 15:00 one.
+                        // itself included. newestEntry ends up as the newest entry of that group.
+                        // For a pet with backups at 14:07 and 15:00, it is the 15:00 one.
                         if (subfile == sbfilename.Substring(0, indexend))
                         {
-                            dt1 = StringToDate(sFull ?? sfilename);
+                            dt1 = StringToDate(sNewestName ?? sfilename);
                             dt2 = StringToDate(sbfilename);
                             int compare = DateTime.Compare(dt1, dt2);
                             if (compare < 0)
                             {
-                                sFull = sbfilename;
-                                modelName = candidate; 
+                                sNewestName = sbfilename;
+                                newestEntry = candidate; 
                             }
                             else if (compare == 0)
                             {
                                 // On equal times, the first candidate seen is kept. That covers
                                 // the self-match.
-                                if (sFull == null)
+                                if (sNewestName == null)
                                 {
-                                    sFull = sfilename;
-                                    modelName = entry;
+                                    sNewestName = sfilename;
+                                    newestEntry = entry;
                                 }
                             }
                             else if (compare > 0)
                             {
-                                if (sFull == null)
+                                if (sNewestName == null)
                                 {
-                                    sFull = sfilename;
-                                    modelName = entry;
+                                    sNewestName = sfilename;
+                                    newestEntry = entry;
                                 }
                             }
                         }
@@ -630,16 +630,16 @@ namespace DogManager.Pets
                     }
                     // Every file of a pet adds the same winning entry, so a pet with three backups
                     // adds it three times.
-                    newestOfEach.Add(modelName);
+                    newestOfEach.Add(newestEntry);
         
                 }
                 // Distinct compares by reference. This collapses the repeated winner of each pet
                 // to a single entry.
                 newestBackups = newestOfEach.Distinct().ToList();
-                filestoPrint = newestBackups.Count;
+                filesToRestore = newestBackups.Count;
                 filecount = newestBackups.Count;
                 // With an empty folder nothing is downloaded, and the progress bar stays visible.
-                if (filestoPrint != 0)
+                if (filesToRestore != 0)
                 {
                     client.GetCompleted -= new EventHandler<LiveOperationCompletedEventArgs>(importFolderFetch_GetCompleted);
                     getxdocfiles();
@@ -653,7 +653,7 @@ namespace DogManager.Pets
             }
         }
         /// <summary>
-        /// Downloads one backup per call, the entry at position filestoPrint - filecount of
+        /// Downloads one backup per call, the entry at position filesToRestore - filecount of
         /// newestBackups. For 3 pets, the call with filecount 3 fetches entry 0, filecount 2 fetches
         /// entry 1, and filecount 1 fetches entry 2. OnDownloadCompleted lowers filecount and calls
         /// this method again.
@@ -663,11 +663,11 @@ namespace DogManager.Pets
             string sBackupName;
             string sListedName;
             string fileId = null;
-            int ifilecount=filestoPrint;
+            int ifilecount=filesToRestore;
             foreach (IDictionary<string, object> item in newestBackups)
             {
-                // ifilecount counts down from filestoPrint, so it equals filecount for exactly one
-                // entry per call.
+                // ifilecount counts down from filesToRestore, so it equals filecount for exactly
+                // one entry per call.
                 if (ifilecount == filecount)
                 {
                     foreach (IDictionary<string, object> item2 in data)
@@ -801,9 +801,9 @@ namespace DogManager.Pets
                         file.Position = 0L;
                         var writer = new StreamWriter(file);
                         root2 = xdoc.Root;
-                        XElement xx = new XElement("pet", filetosearch);
+                        XElement newPet = new XElement("pet", filetosearch);
                         // The new pet element is added as the first child of the root element.
-                        root2.AddFirst(xx);
+                        root2.AddFirst(newPet);
                         xdoc.Save(file);
                         file.Close();                        
                     }

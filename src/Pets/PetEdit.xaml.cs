@@ -13,7 +13,6 @@ using System.IO;
 using DogManager.Classes;
 using System.Windows.Media.Imaging;
 using System.ComponentModel;
-using System.Linq;
 
 namespace DogManager.Pets
 {
