@@ -140,10 +140,10 @@ namespace DogManager.Pets
 
         private void AppBarAddExercise_Click(object sender, EventArgs e)
         {
-            var dateks = dpExerciseDate.Value;
+            var dateValue = dpExerciseDate.Value;
             // Value is a nullable DateTime. With no date it becomes an empty string. Otherwise it
             // becomes text in the phone's current culture format.
-            var date = dateks.ToString();
+            var date = dateValue.ToString();
             var duration = tboxDuration.Text;
             // Both list pickers must have a selected item, because ToString is called on it
             // directly. The unit is stored next to each number.
@@ -181,7 +181,7 @@ namespace DogManager.Pets
             // Rewind so that Save writes over the file from its start, not after the loaded
             // content.
             mySourceXmlFile.Position = 0;
-            StreamWriter writer = new StreamWriter((IsolatedStorageFileStream)mySourceXmlFile);
+            StreamWriter writer = new StreamWriter(mySourceXmlFile);
 
 
             //get the new parent element

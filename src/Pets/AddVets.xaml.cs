@@ -174,7 +174,7 @@ namespace DogManager.Pets
             // Rewind so that Save writes the document over the file from its start, not after the
             // content just loaded.
             mySourceXmlFile.Position = 0;
-            StreamWriter writer = new StreamWriter((IsolatedStorageFileStream)mySourceXmlFile);
+            StreamWriter writer = new StreamWriter(mySourceXmlFile);
 
 
             //get the new parent element

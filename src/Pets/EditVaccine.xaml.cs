@@ -265,9 +265,9 @@ namespace DogManager.Pets
 
             catch
             {
-                XElement v = doc.Descendants("pet").Descendants("vaccines").Descendants("vaccine").Where(x => x.Element("vac_guid").Value == SELECTION_GUID).FirstOrDefault();
-                XElement vc = new XElement("vac_cost", tboxVacCost.Text);
-                v.AddFirst(vc);
+                XElement vaccine = doc.Descendants("pet").Descendants("vaccines").Descendants("vaccine").Where(x => x.Element("vac_guid").Value == SELECTION_GUID).FirstOrDefault();
+                XElement costElement = new XElement("vac_cost", tboxVacCost.Text);
+                vaccine.AddFirst(costElement);
             }
 
             doc.Descendants("pet").Descendants("vaccines").Descendants("vaccine").Where(x => x.Element("vac_guid").Value == SELECTION_GUID).FirstOrDefault().Element("vac_notes").Value = textBoxNotes.Text;
