@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using DogManager.Classes;
@@ -34,18 +33,10 @@ namespace DogManager.Pets
             NavigationContext.QueryString.TryGetValue("filename", out sXMLFileName);
             NavigationContext.QueryString.TryGetValue("guid", out SELECTION_GUID);
 
-            string _img_URI = PanoramaBackgroundImage;
-            Image _img_Source = new Image();
-            BitmapImage _img = new BitmapImage();
-            _img.UriSource = new Uri(_img_URI, UriKind.RelativeOrAbsolute);
-            _img_Source.Stretch = Stretch.UniformToFill;
-            _img_Source.Source = _img;
-            mybackground.ImageSource = _img;
+            mybackground.ImageSource = new BitmapImage(new Uri(PanoramaBackgroundImage, UriKind.RelativeOrAbsolute));
 
             PopulatePage();
         }
-
-        private string sArrowColor;
 
         public bool LightThemeEnabled
         {
@@ -59,10 +50,7 @@ namespace DogManager.Pets
         {
             get
             {
-                bool lightThemeEnabled = LightThemeEnabled;
-                string s = lightThemeEnabled ? "/DogManager;component/Images/back11.png" : "/DogManager;component/Images/back8.png";
-                this.sArrowColor = lightThemeEnabled ? "arrow_right_light_noborder.png" : "arrow_right_dark_noborder.png";
-                return s;
+                return LightThemeEnabled ? "/DogManager;component/Images/back11.png" : "/DogManager;component/Images/back8.png";
             }
         }
 

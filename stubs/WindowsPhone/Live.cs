@@ -262,7 +262,6 @@ namespace Microsoft.Live.Controls
 
         public LiveConnectSessionStatus Status { get; private set; }
         public LiveConnectSession Session { get; private set; }
-        public Exception Error { get; private set; }
     }
 
     public class SignInButton : System.Windows.Controls.Control
